@@ -1,0 +1,267 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows;
+using System.Windows.Markup;
+using FirmwareUpgradeTool.Model;
+using SupportTool.ConfigFiles.MainDataList;
+using static SupportTool.Commons.SSCommon;
+
+namespace Converters
+{
+	/// <summary>
+	/// UpgradeApplication.xaml の相互作用ロジック
+	/// </summary>
+	public sealed partial class UpgradeApplication : Application
+	{
+		private static Mutex _ATMutex;
+
+		/// <summary>
+		/// STA is required here because the WPF windows and dialogs are created on this thread.
+		/// </summary>
+		[STAThread]
+		public static void Main()
+		{
+			try
+			{
+				var app = new UpgradeApplication();
+				app.InitializeComponent();
+
+				// パスセットアップ
+				g_ProgramDataPath = PathProvider.DataRootDirectory();
+				g_ApplicationPath = PathProvider.BaseDirectory();
+
+				SupportData.bWriteLog = true;
+				SupportData.bInfoWriteLog = true;
+
+				Logger.LogInfo(StringDecoder.GetString(1701356856));
+				Logger.LogInfo(StringDecoder.GetString(1701356817) + Assembly.GetExecutingAssembly().GetName().Version + StringDecoder.GetString(1701356801));
+
+				// 起動時の言語設定
+				var language = CultureInfo.CurrentCulture.Name;
+
+				// Only cultures in this fixed list load their own language file. Every other
+				// culture falls back to the first entry in the list.
+				if (new[] { StringDecoder.GetString(1701356921), StringDecoder.GetString(1701356909), StringDecoder.GetString(1701356897), StringDecoder.GetString(1701356885), StringDecoder.GetString(1701356873), StringDecoder.GetString(1701356989), StringDecoder.GetString(1701356977) }.Contains(language))
+				{
+					Logger.LogInfo(StringDecoder.GetString(1701356965) + language);
+
+					//システム使用言語の言語ファイル読み込み
+					LocalizationResources.CurrentResource.SetCulture(language);
+				}
+				else
+				{
+					Logger.LogWarning(StringDecoder.GetString(1701357032) + language);
+
+					//未対応言語を使用時は既定の言語ファイル読み込み
+					LocalizationResources.CurrentResource.SetCulture(StringDecoder.GetString(1701356921));
+				}
+
+
+				// アプリケーションの二重起動防止チェック
+				var createdNew = false;
+
+				// Mutex インスタンスの作成
+				_ATMutex = new Mutex(false, StringDecoder.GetString(1701356584));
+				try
+				{
+					// 待たずに自分の所有権を要求
+					createdNew = _ATMutex.WaitOne(0, false);
+				}
+				catch (AbandonedMutexException)
+				{
+					// Mutex を開放しないままアプリケーションが終了したとき
+					// このルートできます。
+					createdNew = true;
+				}
+
+				// すでに起動している場合はアプリケーション起動失敗のメッセージボックスを表示
+				if (!createdNew)
+				{
+					Logger.LogWarning(StringDecoder.GetString(1701356547));
+					var message = LocalizedStrings.LocalizedTextTwo();
+					var errorDialog = new MessageDialog(MessageDialog.MessageDialogKind.ErrorMsg, message, false);
+
+					errorDialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+					errorDialog.ShowDialog();
+
+					// The mutex is closed here without ReleaseMutex because this process never
+					// acquired it.
+					_ATMutex.Close();
+					_ATMutex = null;
+					return;
+				}
+
+				// 作成されている場合は初期化を実行し、メインウィンドウを起動する
+				InitializeConfigFileAndSettingFile();
+				app.StartupUri = new Uri(StringDecoder.GetString(1701356650), UriKind.Relative);
+				app.Run();
+			}
+			catch (Exception ex)
+			{
+				Logger.LogException(ex);
+
+				var errorMessage = LocalizationResources.GetFallbackText();
+				var errorDialog = new MessageDialog(MessageDialog.MessageDialogKind.ErrorMsg, errorMessage, false);
+
+				errorDialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+				errorDialog.ShowDialog();
+			}
+			finally
+			{
+				try
+				{
+					// Settings are written back on every exit path, including failures, but only
+					// if they were loaded.
+					if (NetworkAdapterContext.GetConfig() != null)
+					{
+						XmlFileSerializer.WriteXml<AppSettings>(PathProvider.LogDirectory(), NetworkAdapterContext.GetConfig());
+					}
+				}
+				catch (Exception ex)
+				{
+					Logger.LogException(ex);
+				}
+
+				if (_ATMutex != null)
+				{
+					// ReleaseMutex is needed here because this thread acquired the mutex in
+					// WaitOne. Close alone would leave it abandoned for the next start.
+					_ATMutex.ReleaseMutex();
+					_ATMutex.Close();
+					_ATMutex = null;
+				}
+
+				Logger.LogInfo(StringDecoder.GetString(1701356621));
+			}
+		}
+
+		/// <summary>
+		/// 起動時の設定ファイル読み込みを行う
+		/// </summary>
+		private static void InitializeConfigFileAndSettingFile()
+		{
+			try
+			{
+				// フォルダチェック
+				PathProvider.CopyDirectoryContents(PathProvider.ConfigDirectory(), PathProvider.AppDataDirectory(), true, false);
+
+				// 一時フォルダ内に残っているファイルを削除する
+				var debugFolderPath = Path.GetTempPath() + StringDecoder.GetString(1701356714);
+				if (System.IO.File.Exists(debugFolderPath))
+				{
+					System.IO.File.Delete(debugFolderPath);
+				}
+
+				// 設定ファイルの存在チェック
+				if (!System.IO.File.Exists(PathProvider.LogDirectory()))
+				{
+					Logger.LogWarning(StringDecoder.GetString(1701356687) + PathProvider.LogDirectory());
+					var errorMessage = LocalizedStrings.LocalizedTextFour();
+					var errorDialog = new MessageDialog(MessageDialog.MessageDialogKind.ErrorMsg, errorMessage, false);
+
+					errorDialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+					errorDialog.ShowDialog();
+
+					return;
+				}
+
+				// 設定ファイル読み込み
+				NetworkAdapterContext.SetConfig(XmlFileSerializer.ReadXml<AppSettings>(PathProvider.LogDirectory()));
+
+				// SettingsSaver is called right after loading, before the language list is
+				// checked.
+				SettingsSaver.SaveSettings();
+
+				// 対応言語リストと表示言語のチェック
+				if ((NetworkAdapterContext.GetConfig().SupportLanguages == null) || !CollectionValidator.HasItems(NetworkAdapterContext.GetConfig().SupportLanguages) || (NetworkAdapterContext.GetConfig().SupportLanguages.Count(x => x.IsDisplaylanguage) > 1))
+				{
+					// ここに来るときはおそらく設定ファイル内で不正データがあるかと
+					throw new ConfigException(StringDecoder.GetString(1701356752));
+				}
+
+				// 言語リスト課表示言語情報登録
+				var displayMessage = new Dictionary<string, ResourceDocument>();
+				var message = new Dictionary<string, ResourceDocument>();
+
+				Language displayLanguage = null;
+
+				foreach (var enableLanguage in NetworkAdapterContext.GetConfig().SupportLanguages)
+				{
+					// カルチャ名チェック
+					try
+					{
+						// A culture name that CreateSpecificCulture rejects becomes a
+						// ConfigException, which is reported with the configuration message.
+						System.Globalization.CultureInfo.CreateSpecificCulture(enableLanguage.CultureName);
+					}
+					catch (Exception ex)
+					{
+						throw new ConfigException(StringDecoder.GetString(1701357429) + enableLanguage.CultureName, ex);
+					}
+
+					// リソースファイル（言語ファイル） 取り込み
+					displayMessage.Add(enableLanguage.CultureName, XmlFileSerializer.ReadXml<ResourceDocument>(string.Format(PathProvider.BackupDirectory(), enableLanguage.CultureName)));
+					message.Add(enableLanguage.CultureName, XmlFileSerializer.ReadXml<ResourceDocument>(string.Format(PathProvider.TempDirectory(), enableLanguage.CultureName)));
+
+					// 表示言語チェック
+					if (enableLanguage.IsDisplaylanguage && (displayLanguage == null))
+					{
+						displayLanguage = enableLanguage;
+						Logger.LogInfo(StringDecoder.GetString(1701357390) + displayLanguage.CultureName);
+					}
+				}
+
+				// 言語リスト課表示言語情報登録
+				LocalizationResources.DisplayMembers = displayMessage;
+				LocalizationResources.Messages = message;
+
+				// 表示言語設定情報が存在する場合は読み込み
+				if (displayLanguage != null)
+				{
+					Logger.LogInfo(StringDecoder.GetString(1701357467) + displayLanguage.CultureName);
+					// 既定の言語は存在する言語ファイルから読み込む
+					LocalizationResources.CurrentResource.SetCulture(displayLanguage.CultureName);
+				}
+
+				// ネットワークアダプタ初期化
+				NetworkAdapterContext.NetworkAdapters = NetworkAdapterLoader.LoadAdapters(NetworkAdapterContext.GetConfig().TargetNetworkAdapter);
+
+				// ネットワークアダプタ情報無しはアプリケーションは起動するにして注記のみ
+				if ((NetworkAdapterContext.NetworkAdapters == null) || !(NetworkAdapterContext.NetworkAdapters.Any()))
+				{
+					Logger.LogWarning(StringDecoder.GetString(1701357562));
+					var message2 = LocalizationResources.GetMessage(StringDecoder.GetString(1701357526));
+					var dialog = new MessageDialog(MessageDialog.MessageDialogKind.ErrorMsg, message2, true);
+
+					dialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+					//ダイアログを表示する
+					dialog.ShowDialog();
+				}
+			}
+			catch (ConfigException expectedEx)
+			{
+				Logger.LogException(expectedEx);
+				var errorMessage = LocalizedStrings.LocalizedTextThree();
+				var dialog = new MessageDialog(MessageDialog.MessageDialogKind.ErrorMsg, errorMessage, false);
+
+				dialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+				dialog.ShowDialog();
+
+				// The exception is rethrown after the message, so Main also shows its generic
+				// error and the window never opens.
+				throw;
+			}
+			catch (Exception ex)
+			{
+				Logger.LogException(ex);
+				throw ex;
+			}
+		}
+	}
+}
