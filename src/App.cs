@@ -244,7 +244,7 @@ public sealed class StationListViewModel : NotifyPropertyChangedModelBase
             }
 
             _stations = value;
-            OnPropertyChanged(StringDecoder.GetString(1701361064));
+            RaisePropertyChanged(StringDecoder.GetString(1701361064));
         }
     }  ObservableCollection<StationViewModel> _stations;
 
@@ -265,7 +265,7 @@ public sealed class StationListViewModel : NotifyPropertyChangedModelBase
             }
 
             _networkAdapters = value;
-            OnPropertyChanged(StringDecoder.GetString(1701361055));
+            RaisePropertyChanged(StringDecoder.GetString(1701361055));
         }
     }  ObservableCollection<NetworkAdapter> _networkAdapters;
 
@@ -286,7 +286,7 @@ public sealed class StationListViewModel : NotifyPropertyChangedModelBase
             }
 
             _selectedNetworkAdapter = value;
-            OnPropertyChanged(StringDecoder.GetString(1701361029));
+            RaisePropertyChanged(StringDecoder.GetString(1701361029));
         }
     }  NetworkAdapter _selectedNetworkAdapter;
 
@@ -339,7 +339,7 @@ public sealed class StationListViewModel : NotifyPropertyChangedModelBase
             }
 
             _stationTypes = value;
-            OnPropertyChanged(StringDecoder.GetString(1701361116));
+            RaisePropertyChanged(StringDecoder.GetString(1701361116));
         }
     }  ObservableCollection<StationType> _stationTypes;
 
@@ -360,7 +360,7 @@ public sealed class StationListViewModel : NotifyPropertyChangedModelBase
             }
 
             _selectedStationType = value;
-            OnPropertyChanged(StringDecoder.GetString(1701361103));
+            RaisePropertyChanged(StringDecoder.GetString(1701361103));
         }
     }  StationType _selectedStationType;
     #endregion
@@ -431,7 +431,7 @@ public sealed class StationListViewModel : NotifyPropertyChangedModelBase
         // blank entry row itself. Stations must be set before this is called.
         Stations.Add(new StationViewModel()
         {
-            RowMode = StationViewModel.RowEditState.ManualEntry,
+            RowMode = StationViewModel.RowEditState.Manual,
             AddStationAction = AddStation
         });
     }

@@ -3,6 +3,13 @@ using FirmwareUpgradeTool.Model;
 // ネットワークアダプター情報モデル
 public sealed class NetworkAdapter
 {
+    // IPアドレスの種類
+    public enum IpAddressFamily
+    {
+        IPv4,
+        IPv6
+    }
+
     #region ネットワークアダプター情報メンバ
     // 選択状態
     private bool isSelected;

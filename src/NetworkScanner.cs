@@ -81,9 +81,9 @@ public class NetworkScanner : ModeView
         {
             // Only selected stations are changed; unselected ones keep their current status, so
             // this never clears a status.
-            for (int i = 0; i < GetModel().Stations.Count; i++)
+            for (int i = 0; i < GetResource().Stations.Count; i++)
             {
-                var station = GetModel().Stations[i];
+                var station = GetResource().Stations[i];
                 Logger.LogDebug("ステータス設定中... station.Number = " + station.Number);
 
                 if (!station.IsSelected)
@@ -117,20 +117,20 @@ public class NetworkScanner : ModeView
         {
             // An out-of-range index is logged and ignored rather than thrown, so callers may pass
             // indexes from a list that has since shrunk.
-            if (index < 0 || GetModel().Stations.Count <= index)
+            if (index < 0 || GetResource().Stations.Count <= index)
             {
                 Logger.LogDebug("受け取ったindex: " + index + "は範囲外の為、処理を終了します。");
                 return;
             }
 
-            GetModel().Stations[index].ApplyStationStatus(type);
+            GetResource().Stations[index].ApplyStationStatus(type);
 
             // The version is only assigned when the text has visible content; blank or whitespace
             // input leaves the stored version unchanged.
             if (!string.IsNullOrWhiteSpace(input))
             {
                 Logger.LogDebug("受けったメッセージ: " + input);
-                GetModel().Stations[index].AssignFirmwareVersion(Input, input);
+                GetResource().Stations[index].AssignFirmwareVersion(Input, input);
             }
 
             return;
@@ -161,9 +161,9 @@ public class NetworkScanner : ModeView
 
         try
         {
-            Logger.LogInfo("選択した端末の取得情報: " + GetModel().SelectedNetworkAdapter.Name);
-            var interfaceIpV4 = GetModel().SelectedNetworkAdapter.Ipv4Address();
-            var interfaceIpV6 = GetModel().SelectedNetworkAdapter.Ipv6Address();
+            Logger.LogInfo("選択した端末の取得情報: " + GetResource().SelectedNetworkAdapter.Name);
+            var interfaceIpV4 = GetResource().SelectedNetworkAdapter.Ipv4Address();
+            var interfaceIpV6 = GetResource().SelectedNetworkAdapter.Ipv6Address();
             // Reset before the first phase so handlers can tell which phase a found station
             // belongs to.
             IsSecondPhase = false;
@@ -178,7 +178,7 @@ public class NetworkScanner : ModeView
                 _dialogCompleted = false;
 
                 // すべてを検索処理の開始。
-                upgradeThread = new Thread(() => SearchEquipment(interfaceIpV4, interfaceIpV6, GetModel().SelectedNetworkAdapter.MacAddress));
+                upgradeThread = new Thread(() => SearchEquipment(interfaceIpV4, interfaceIpV6, GetResource().SelectedNetworkAdapter.MacAddress));
                 upgradeThread.Start();
                 WaitForIpv4Search();
             }
@@ -191,7 +191,7 @@ public class NetworkScanner : ModeView
                 IsSecondPhase = true;
 
                 // すべてを検索処理の開始。
-                rollbackThread = new Thread(() => SearchEquipment(interfaceIpV4, interfaceIpV6, GetModel().SelectedNetworkAdapter.MacAddress));
+                rollbackThread = new Thread(() => SearchEquipment(interfaceIpV4, interfaceIpV6, GetResource().SelectedNetworkAdapter.MacAddress));
                 rollbackThread.Start();
                 WaitForIpv6Search();
             }
@@ -303,9 +303,9 @@ public class NetworkScanner : ModeView
             NetworkCommon.TimeOut = false;
             NW = new NetworkCommon();
             // SendUdpBroadcast
-            NetworkCommon.SendUdpBroadcast(NW.CreateTermSearchMsg(), interfaceIpV4, interfaceIpV6, NetworkAdapterContext.GetConfig().UdpPortNumber, NetworkAdapterContext.GetConfig().SearchWaitTime, mac);
+            NetworkCommon.SendUdpBroadcast(NW.CreateTermSearchMsg(), interfaceIpV4, interfaceIpV6, NetworkAdapterContext.GetConfig().UdpPortNumber, NetworkAdapterContext.GetConfig().BroadcastReceiveTimeout, mac);
             // ReceiveUDPBroadcastSearch
-            NW.ReceiveUDPBroadcastSearch(NetworkAdapterContext.GetConfig().UdpPortNumber, NetworkAdapterContext.GetConfig().SearchWaitTime);
+            NW.ReceiveUDPBroadcastSearch(NetworkAdapterContext.GetConfig().UdpPortNumber, NetworkAdapterContext.GetConfig().BroadcastReceiveTimeout);
 
             // 応答受信スレッドスタート
             timerThread = new Thread(ReceiveSearchResponses) { IsBackground = true };
@@ -431,14 +431,24 @@ public class NetworkScanner : ModeView
                 continue;
             }
 
-            Logger.LogDebug("ダイアログの用意OK index: " + index);
-            // A dialog is shown on the UI thread and blocks this receive thread until the user
-            // closes it.
-            this.Dispatcher.Invoke(new Action(() =>
+            Logger.LogDebug("応答を受信しました index: " + index);
+            StationViewModel station = new StationViewModel(MainDataList.TerminalSearchRecieve[index].Split(','));
+            // A station of a known type is kept under its index and handed on on the UI thread. A
+            // reply from an unknown model shows a dialog instead, which blocks this receive
+            // thread until the user closes it.
+            if (station.SelectedStationType != null)
             {
-                new DialogBase(DialogBase.ButtonType.Single, SupportTool.Properties.Resources.NotSupportModelInformation)
-                { Owner = Window.GetWindow(this) }.ShowDialog();
-            }));
+                StationsByIndex[index] = station;
+                this.Dispatcher.Invoke(new Action(() => OnStationFound(station)));
+            }
+            else
+            {
+                this.Dispatcher.Invoke(new Action(() =>
+                {
+                    new MessageDialog(MessageDialog.MessageDialogKind.Information, SupportTool.Properties.Resources.NotSupportModelInformation)
+                    { Owner = Window.GetWindow(this) }.ShowDialog();
+                }));
+            }
 
             break;
 

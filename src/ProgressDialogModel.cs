@@ -26,6 +26,8 @@ public sealed class ProgressDialogModel : NotifyPropertyChangedModelBase
     private Action onCanCloseDialogChanged;
     // 処理済み件数
     private int processedCount = -1;
+    // エラー件数
+    private int errorCount;
 
     // 処理中メッセージ
     public string ProcessingMessage
@@ -41,7 +43,7 @@ public sealed class ProgressDialogModel : NotifyPropertyChangedModelBase
                 return;
             }
             processingMessage = value;
-            OnPropertyChanged(nameof(ProcessingMessage));
+            RaisePropertyChanged(nameof(ProcessingMessage));
         }
     }
 
@@ -126,6 +128,19 @@ public sealed class ProgressDialogModel : NotifyPropertyChangedModelBase
         }
     }
 
+    // エラー件数
+    public int ErrorCount
+    {
+        get
+        {
+            return errorCount;
+        }
+        set
+        {
+            errorCount = value;
+        }
+    }
+
     // 進捗表示
     public string Percentage
     {
@@ -140,7 +155,7 @@ public sealed class ProgressDialogModel : NotifyPropertyChangedModelBase
                 return;
             }
             percentage = value;
-            OnPropertyChanged(nameof(Percentage));
+            RaisePropertyChanged(nameof(Percentage));
         }
     }
 
@@ -158,7 +173,7 @@ public sealed class ProgressDialogModel : NotifyPropertyChangedModelBase
                 return;
             }
             progressBarValue = value;
-            OnPropertyChanged(nameof(ProgressBarValue));
+            RaisePropertyChanged(nameof(ProgressBarValue));
         }
     }
 

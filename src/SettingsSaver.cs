@@ -17,29 +17,29 @@ public sealed class SettingsSaver
             // TCPポート番号
             SupportTool.ConfigFiles.MainDataList.SupportData.iTCPPortNumber = NetworkAdapterContext.GetConfig().TcpPortNumber;
             // マルチキャスト設定のIPアドレスv6
-            SupportTool.ConfigFiles.MainDataList.SupportData.IPv6MulticastAddress = NetworkAdapterContext.GetConfig().IPv6MulticastAddress;
+            SupportTool.ConfigFiles.MainDataList.SupportData.IPv6MulticastAddress = NetworkAdapterContext.GetConfig().IpV6MulticastAddress;
             // ソケットキープアライブ延長時間
-            SupportTool.ConfigFiles.MainDataList.SupportData.iSocketKeepAliveTime = NetworkAdapterContext.GetConfig().SocketKeepAliveTime;
+            SupportTool.ConfigFiles.MainDataList.SupportData.iSocketKeepAliveTime = NetworkAdapterContext.GetConfig().SocketKeepAliveTimeout;
             // ソケットキープアライブ通信間隔
             SupportTool.ConfigFiles.MainDataList.SupportData.iSocketKeepAliveInterval = NetworkAdapterContext.GetConfig().SocketKeepAliveInterval;
             // TCP電送待機時間
-            SupportTool.ConfigFiles.MainDataList.SupportData.iGetWaitTcpTransmissionTime = NetworkAdapterContext.GetConfig().GetWaitTcpTransmissionTime;
+            SupportTool.ConfigFiles.MainDataList.SupportData.iGetWaitTcpTransmissionTime = NetworkAdapterContext.GetConfig().TcpTransmissionTimeout;
             // FTP接続待機時間
-            SupportTool.ConfigFiles.MainDataList.SupportData.iGetWaitFtpConnectionTime = NetworkAdapterContext.GetConfig().GetWaitFtpConnectionTime;
+            SupportTool.ConfigFiles.MainDataList.SupportData.iGetWaitFtpConnectionTime = NetworkAdapterContext.GetConfig().FtpConnectionTimeout;
             // 警告の確認の待機時間
-            SupportTool.ConfigFiles.MainDataList.SupportData.iGetWaitWarningConfirmTime = NetworkAdapterContext.GetConfig().GetWaitWarningConfirmTime;
+            SupportTool.ConfigFiles.MainDataList.SupportData.iGetWaitWarningConfirmTime = NetworkAdapterContext.GetConfig().WarningConfirmTimeout;
             // Sftpデータ保持間隔
-            SupportTool.ConfigFiles.MainDataList.SupportData.dSftpKeepAliveInterval = NetworkAdapterContext.GetConfig().SftpKeepAliveInterval;
+            SupportTool.ConfigFiles.MainDataList.SupportData.dSftpKeepAliveInterval = NetworkAdapterContext.GetConfig().FtpKeepAliveInterval;
             // サポートツールログ出力設定
-            SupportTool.ConfigFiles.MainDataList.SupportData.bWriteLog = NetworkAdapterContext.GetConfig().EnableLogger;
+            SupportTool.ConfigFiles.MainDataList.SupportData.bWriteLog = NetworkAdapterContext.GetConfig().WriteLog;
             // サポートツールログ出力設定(Info)
-            SupportTool.ConfigFiles.MainDataList.SupportData.bInfoWriteLog = NetworkAdapterContext.GetConfig().EnableInfoLogger;
+            SupportTool.ConfigFiles.MainDataList.SupportData.bInfoWriteLog = NetworkAdapterContext.GetConfig().WriteInfoLog;
             // サポートツールログ出力設定(Debug)
-            SupportTool.ConfigFiles.MainDataList.SupportData.bDebugWriteLog = NetworkAdapterContext.GetConfig().EnableDebugLogger;
+            SupportTool.ConfigFiles.MainDataList.SupportData.bDebugWriteLog = NetworkAdapterContext.GetConfig().WriteDebugLog;
             // サポートツールログ出力設定(通信-送信)
-            SupportTool.ConfigFiles.MainDataList.SupportData.bCommunicationWriteLog = NetworkAdapterContext.GetConfig().EnableCommunicationLogger;
+            SupportTool.ConfigFiles.MainDataList.SupportData.bCommunicationWriteLog = NetworkAdapterContext.GetConfig().WriteCommunicationLog;
             // サポートツールログ出力設定(通信-受信)
-            SupportTool.ConfigFiles.MainDataList.SupportData.bResponseWriteLog = NetworkAdapterContext.GetConfig().EnableResponseLogger;
+            SupportTool.ConfigFiles.MainDataList.SupportData.bResponseWriteLog = NetworkAdapterContext.GetConfig().WriteResponseLog;
         }
         catch (Exception ex)
         {

@@ -51,9 +51,9 @@ public sealed class StationFileReader
             }
 
             // 必要な行以上ある場合には、ファイルの機器数が多い
-            if (allLines.Length > NetworkAdapterContext.GetConfig().MaxStationCount + 1)
+            if (allLines.Length > NetworkAdapterContext.GetConfig().ListMaxDisplayRow + 1)
             {
-                Logger.LogWarning("機器一覧情報ファイル入力エラーです。ファイルの行数が多い。 ファイルパス = " + stationFilePath + "  登録可能機器数=" + NetworkAdapterContext.GetConfig().MaxStationCount);
+                Logger.LogWarning("機器一覧情報ファイル入力エラーです。ファイルの行数が多い。 ファイルパス = " + stationFilePath + "  登録可能機器数=" + NetworkAdapterContext.GetConfig().ListMaxDisplayRow);
                 return false;
             }
 
@@ -82,7 +82,7 @@ public sealed class StationFileReader
 
                 stationListInfo.StationData = GetStationModel(commaDoubleParams);
 
-                if (NetworkAdapterContext.GetConfig().StationTypes.FirstOrDefault(type => string.Compare(type.StationTypeValueInFile, stationListInfo.StationData.StationTypeValueInFile) == 0) == null)
+                if (NetworkAdapterContext.GetConfig().StationTypes.FirstOrDefault(type => string.Compare(type.ValueInFile, stationListInfo.StationData.StationTypeValueInFile) == 0) == null)
                 {
                     Logger.LogInfo("未知のステーションタイプである機器が登録されていました。 : " + stationListInfo.StationData.StationTypeValueInFile + " --> ファイル行=" + index);
                     // Rows with an unknown station type are skipped rather than rejected, and are

@@ -9,10 +9,11 @@ namespace Converters
         {
             Logger.LogDebug(StringDecoder.GetString(1701355623));
             InitializeComponent();
-            // Shows the assembly version of the running executable.
+            // Shows the assembly version of the running executable, set once loaded so that the
+            // localization on load does not blank it.
             var assembly = Assembly.GetExecutingAssembly();
             var version = assembly.GetName().Version;
-            versionText.Text = version.ToString();
+            Loaded += (s, e) => versionText.Text = version.ToString();
             this.closeButton.Click += OnCloseButtonClick;
             Logger.LogDebug(StringDecoder.GetString(1701356213));
         }

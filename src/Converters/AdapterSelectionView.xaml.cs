@@ -11,22 +11,22 @@ namespace Converters
         /// The panel is created once and shares this view's station list model. Each adapter change
         /// or confirm then asks it to refresh.
         /// </summary>
-        private ConfigurationPanel configurationPanel = new ConfigurationPanel(null);
+        private StationSearchWindow configurationPanel = new StationSearchWindow(null);
 
         public AdapterSelectionView()
         {
             Logger.LogDebug(StringDecoder.GetString(1701355623));
             InitializeComponent();
-            this.ec(new StationListViewModel()
+            this.SetResource(new StationListViewModel()
             {
                 Stations = new System.Collections.ObjectModel.ObservableCollection<StationViewModel>(),
                 NetworkAdapters = NetworkAdapterContext.NetworkAdapters,
-                SelectedNetworkAdapter = NetworkAdapterContext.NetworkAdapters.FirstOrDefault(networkAdapter => networkAdapter.l1lI1)
+                SelectedNetworkAdapter = NetworkAdapterContext.NetworkAdapters.FirstOrDefault(networkAdapter => networkAdapter.IsSelected)
             });
-            this.configurationPanel.ec(this.ec());
+            this.configurationPanel.SetResource(this.GetResource());
             this.contentHost.Content = configurationPanel;
 
-            this.DataContext = this.ec();
+            this.DataContext = this.GetResource();
             this.Loaded += OnLoaded;
             this.adapterComboBox.SelectionChanged += OnAdapterSelectionChanged;
             this.confirmButton.Click += OnConfirmButtonClick;
@@ -44,12 +44,12 @@ namespace Converters
                 var selectedNetworkAdapter = (NetworkAdapter)adapterComboBox.SelectedItem;
                 this.friendlyNameText.Text = selectedNetworkAdapter.Ipv4Address();
                 this.descriptionText.Text = selectedNetworkAdapter.Subnet();
-                this.configurationPanel.th();
+                this.configurationPanel.StartStationSearch();
             }
             catch (Exception ex)
             {
                 Logger.LogException(ex);
-                new MessageDialog(MessageDialogKind.Error, LocalizationResources.GetFallbackText(), true)
+                new MessageDialog(MessageDialog.MessageDialogKind.Error, LocalizationResources.GetFallbackText(), true)
                 {
                     Owner = Window.GetWindow(this)
                 }.ShowDialog();
@@ -70,11 +70,11 @@ namespace Converters
                 if (this.IsLoaded)
                 {
                     Logger.LogDebug(StringDecoder.GetString(1701362464));
-                    this.configurationPanel.th();
+                    this.configurationPanel.StartStationSearch();
                     var selectedNetworkAdapter = (NetworkAdapter)adapterComboBox.SelectedItem;
                     // The chosen adapter is pushed to the shared configuration before the address
                     // labels are updated.
-                    NetworkAdapterContext.GetConfig().ui(selectedNetworkAdapter);
+                    NetworkAdapterContext.GetConfig().SetTargetNetworkAdapter(selectedNetworkAdapter);
                     this.friendlyNameText.Text = selectedNetworkAdapter.Ipv4Address();
                     this.descriptionText.Text = selectedNetworkAdapter.Subnet();
                 }
@@ -82,7 +82,7 @@ namespace Converters
             catch (Exception ex)
             {
                 Logger.LogException(ex);
-                new MessageDialog(MessageDialogKind.Error, LocalizationResources.GetFallbackText(), true)
+                new MessageDialog(MessageDialog.MessageDialogKind.Error, LocalizationResources.GetFallbackText(), true)
                 {
                     Owner = Window.GetWindow(this)
                 }.ShowDialog();
@@ -98,12 +98,12 @@ namespace Converters
             Logger.LogDebug(StringDecoder.GetString(1701355623));
             try
             {
-                configurationPanel.th();
+                configurationPanel.StartStationSearch();
             }
             catch (Exception ex)
             {
                 Logger.LogException(ex);
-                new MessageDialog(MessageDialogKind.Error, LocalizationResources.GetFallbackText(), true)
+                new MessageDialog(MessageDialog.MessageDialogKind.Error, LocalizationResources.GetFallbackText(), true)
                 {
                     Owner = Window.GetWindow(this)
                 }.ShowDialog();

@@ -133,7 +133,7 @@ namespace Converters
                 {
                     Logger.LogWarning(StringDecoder.GetString(1701349661));
                     var dialog = new MessageDialog(
-                        MessageDialog.MessageDialogKind.ERROR,
+                        MessageDialog.MessageDialogKind.Error,
                         LocalizationResources.GetMessage(StringDecoder.GetString(1701349635)),
                         true)
                     {
@@ -145,7 +145,7 @@ namespace Converters
                 {
                     Logger.LogInfo(StringDecoder.GetString(1701349725));
                     var dialog = new MessageDialog(
-                        MessageDialog.MessageDialogKind.INFO,
+                        MessageDialog.MessageDialogKind.Information,
                         LocalizationResources.GetMessage(StringDecoder.GetString(1701349817)),
                         true)
                     {
@@ -163,7 +163,7 @@ namespace Converters
                 Logger.LogException(e);
 
                 var dialog = new MessageDialog(
-                    MessageDialog.MessageDialogKind.ERROR,
+                    MessageDialog.MessageDialogKind.Error,
                     LocalizationResources.GetFallbackText(),
                     true)
                 {
@@ -226,7 +226,7 @@ namespace Converters
                 // Floor of 2. The loop below waits while more than procCount - 2 items are in
                 // flight, so at most procCount - 1 run at once. Example: ParallelCount 4 allows 3;
                 // the floor of 2 allows 1.
-                procCount = NetworkAdapterContext.GetConfig().ParallelCount;
+                procCount = NetworkAdapterContext.GetConfig().FirmwareUpgradeMaxThreads;
                 if (procCount < 2)
                 {
                     procCount = 2;
@@ -234,11 +234,11 @@ namespace Converters
 
                 // These use the raw ParallelCount, not the clamped procCount. Example:
                 // ParallelCount 4 sets the worker maximum to 8.
-                if (minWorkerThreads > NetworkAdapterContext.GetConfig().ParallelCount)
+                if (minWorkerThreads > NetworkAdapterContext.GetConfig().FirmwareUpgradeMaxThreads)
                 {
-                    ThreadPool.SetMinThreads(NetworkAdapterContext.GetConfig().ParallelCount, maxWorkerCompletionPortThreads);
+                    ThreadPool.SetMinThreads(NetworkAdapterContext.GetConfig().FirmwareUpgradeMaxThreads, maxWorkerCompletionPortThreads);
                 }
-                ThreadPool.SetMaxThreads(NetworkAdapterContext.GetConfig().ParallelCount * 2, maxWorkerCompletionPortThreads);
+                ThreadPool.SetMaxThreads(NetworkAdapterContext.GetConfig().FirmwareUpgradeMaxThreads * 2, maxWorkerCompletionPortThreads);
 
                 for (i = 0; i < GetResource().Stations.Count; i++)
                 {
@@ -680,7 +680,7 @@ namespace Converters
         private void ShowOutOfMemoryMessage()
         {
             var dialog = new MessageDialog(
-                MessageDialog.MessageDialogKind.ERROR,
+                MessageDialog.MessageDialogKind.Error,
                 LocalizationResources.GetMessage(StringDecoder.GetString(1701352911)),
                 true)
             {

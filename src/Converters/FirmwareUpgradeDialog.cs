@@ -77,6 +77,9 @@ namespace Converters
 			// valid keys the height is the caption plus 70 + 95 + 147 + 70, that is the caption
 			// plus 382.
 			Height = SystemParameters.WindowCaptionHeight + 70d + 95d + 49 * validTypeKeyCount + 70d;
+			// Relative firmware file names are read from the current folder, which the button opens.
+			// It is shown once loaded, after the localization that would blank it.
+			Loaded += (s, e) => FilePathText.Text = Environment.CurrentDirectory;
 			OpenFileButton.Click += BackToMainFromHyperlink_Click;
 			UpgradeButton.Click += UpdateFirmware_Click;
 			CloseButton.Click += Cancel_Click;
@@ -191,7 +194,7 @@ namespace Converters
 						Logger.LogWarning(StringDecoder.GetString(1701353352));
 						var message = LocalizationResources.GetMessage(StringDecoder.GetString(1701356407));
 
-						var dialog = new MessageDialog(MessageDialog.MessageDialogKind.ErrorMsg, message, true)
+						var dialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, message, true)
 						{
 							// 親のDialogを指定
 							Owner = GetWindow(this)
@@ -206,7 +209,7 @@ namespace Converters
 				Logger.LogException(ex);
 
 				var errorMessage = LocalizationResources.GetFallbackText();
-				var dialog = new MessageDialog(MessageDialog.MessageDialogKind.ErrorMsg, errorMessage, true)
+				var dialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, errorMessage, true)
 				{
 					// 親のDialogを指定
 					Owner = GetWindow(this)
@@ -262,7 +265,7 @@ namespace Converters
 				Logger.LogException(ex);
 
 				var errorMessage = LocalizationResources.GetFallbackText();
-				var dialog = new MessageDialog(MessageDialog.MessageDialogKind.ErrorMsg, errorMessage, true)
+				var dialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, errorMessage, true)
 				{
 					// 親のDialogを指定
 					Owner = GetWindow(this)
@@ -559,7 +562,7 @@ namespace Converters
 		private void OpenOutOfMemoryExMessageDialog()
 		{
 			var errorMessage = LocalizationResources.GetMessage(StringDecoder.GetString(1701352911));
-			var dialog = new MessageDialog(MessageDialog.MessageDialogKind.ErrorMsg, errorMessage, true)
+			var dialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, errorMessage, true)
 			{
 				// 親のDialogを指定
 				Owner = GetWindow(this)
@@ -568,10 +571,40 @@ namespace Converters
 			dialog.ShowDialog();
 		}
 
+		/// <summary>
+		/// タイプキーが設定されているか
+		/// </summary>
+		private bool IsValidTypeKey(StationType stationType)
+		{
+			return !string.IsNullOrEmpty(stationType.TypeKey);
+		}
+
+		/// <summary>
+		/// 処理途中のエラーメッセージを表示する
+		/// </summary>
+		private void OpenTransferMiddleWayErrorDialog(string title)
+		{
+			var dialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, title, true)
+			{
+				// 親のDialogを指定
+				Owner = GetWindow(this)
+			};
+			//ダイアログを表示する
+			dialog.ShowDialog();
+		}
+
+		/// <summary>
+		/// 対象一覧の表示を更新する
+		/// </summary>
+		private void UpdateViewFirmwareFileNameToTargetItems()
+		{
+			StationList.Items.Refresh();
+		}
+
 		private void OpenOtherExMessageDialog()
 		{
 			var errorMessage = LocalizationResources.GetFallbackText();
-			var dialog = new MessageDialog(MessageDialog.MessageDialogKind.ErrorMsg, errorMessage, true)
+			var dialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, errorMessage, true)
 			{
 				// 親のDialogを指定
 				Owner = GetWindow(this)

@@ -31,10 +31,10 @@ namespace Converters
             InitializeComponent();
 
             // Must run before the upgrade view is built, because that constructor receives the
-            // value ec() returns.
-            ec(stations);
+            // value GetResource() returns.
+            SetResource(stations);
 
-            upgradeView = new StationUpgradeWindow(ec());
+            upgradeView = new StationUpgradeWindow(GetResource());
 
             this.contentHost.Content = upgradeView;
 
@@ -79,7 +79,7 @@ namespace Converters
 
             foreach (StationType stationType in NetworkAdapterContext.GetConfig().StationTypes)
             {
-                foreach (StationViewModel station in ec().Stations)
+                foreach (StationViewModel station in GetResource().Stations)
                 {
                     if (station.IsSelected && stationType.TypeName.Equals(station.StationTypeName))
                     {
@@ -108,29 +108,29 @@ namespace Converters
         {
             Logger.LogDebug(StringDecoder.GetString(1701355623));
 
-            for (int i = ec().Stations.Count - 1; i >= 0; i--)
+            for (int i = GetResource().Stations.Count - 1; i >= 0; i--)
             {
                 Logger.LogDebug(StringDecoder.GetString(1701362034) + i);
 
-                if (ec().Stations[i].IsSelected)
+                if (GetResource().Stations[i].IsSelected)
                 {
                     Logger.LogDebug(StringDecoder.GetString(1701361994));
 
-                    ec().Stations[i].ApplyStationStatus(StationViewModel.StatusType.InProcess);
+                    GetResource().Stations[i].ApplyStationStatus(StationViewModel.StatusType.InProcess);
                 }
 
-                if (!ec().Stations[i].IsSelected || string.IsNullOrEmpty(ec().Stations[i].StationTypeName))
+                if (!GetResource().Stations[i].IsSelected || string.IsNullOrEmpty(GetResource().Stations[i].StationTypeName))
                 {
                     Logger.LogDebug(StringDecoder.GetString(1701362080));
 
-                    ec().Stations.RemoveAt(i);
+                    GetResource().Stations.RemoveAt(i);
                 }
             }
 
             Logger.LogDebug("return");
 
             // Returns the same list that was trimmed in place, not a copy.
-            return ec();
+            return GetResource();
         }
 
         public void ApplyStationSetup()
@@ -139,9 +139,9 @@ namespace Converters
 
             try
             {
-                ec().SetDefaultStationTypeName(LocalizationResources.GetDisplayText(StringDecoder.GetString(1701362136)));
+                GetResource().SetDefaultStationTypeName(LocalizationResources.GetDisplayText(StringDecoder.GetString(1701362136)));
 
-                ec().RefreshStationStatuses();
+                GetResource().RefreshStationStatuses();
             }
             catch (Exception ex)
             {
@@ -168,7 +168,7 @@ namespace Converters
                 // stays attached exactly once.
                 stopButton.Click -= new RoutedEventHandler(OnStopClick);
 
-                upgradeView.ApplyStationTypeSelection(ec().SelectedStationType, false);
+                upgradeView.ApplyStationTypeSelection(GetResource().SelectedStationType, false);
                 return;
             }
             catch (Exception ex)
@@ -197,7 +197,7 @@ namespace Converters
 
                 // true starts and false stops the selected station type; the stop handler above
                 // differs only in this flag.
-                upgradeView.ApplyStationTypeSelection(ec().SelectedStationType, true);
+                upgradeView.ApplyStationTypeSelection(GetResource().SelectedStationType, true);
                 return;
             }
             catch (Exception ex)
@@ -279,7 +279,7 @@ namespace Converters
 
                     // The list is cleared before reading, so a failed read leaves it empty rather
                     // than keeping the old stations.
-                    ec().Stations.Clear();
+                    GetResource().Stations.Clear();
 
                     ObservableCollection<StationViewModel> data;
 
@@ -294,9 +294,9 @@ namespace Converters
                     }
                     // The list is replaced by a new collection, not refilled, so anything bound to
                     // the old collection instance no longer sees the stations.
-                    ec().Stations = data;
+                    GetResource().Stations = data;
 
-                    ec().AddStation();
+                    GetResource().AddStation();
 
                     Logger.LogInfo("Opened:" + read.FileName);
                 }

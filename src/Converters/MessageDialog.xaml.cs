@@ -38,7 +38,7 @@ namespace Converters
 
             // Result starts at None; it stays None if the window is closed without using any of
             // the three buttons.
-            di(false);
+            ShowTitleBar(false);
 
             SetDialogResult(MessageDialogResult.None);
 
@@ -84,7 +84,8 @@ namespace Converters
                     break;
             }
 
-            messageText.Text = message;
+            // Set once loaded, after OnLoaded, so that the localization does not blank the message.
+            Loaded += (s, e) => messageText.Text = message;
 
             // The primary button caption is set here, but OnLoaded may overwrite it from display
             // text when localization is enabled.

@@ -19,7 +19,7 @@ namespace Converters
         {
             Logger.LogDebug(StringDecoder.GetString(1701355623));
             InitializeComponent();
-            this.di(false);
+            this.ShowTitleBar(false);
             // Hooks the model's close request before the model becomes the DataContext, so a close
             // raised from then on reaches this window.
             dataContext.OnCanCloseDialogChanged = OnCanCloseDialogChanged;
@@ -63,7 +63,7 @@ namespace Converters
             catch (Exception e2)
             {
                 Logger.LogException(e2);
-                new MessageDialog(MessageDialogKind.Error, LocalizationResources.GetFallbackText(), true)
+                new MessageDialog(MessageDialog.MessageDialogKind.Error, LocalizationResources.GetFallbackText(), true)
                 {
                     Owner = Window.GetWindow(this)
                 }.ShowDialog();
@@ -100,7 +100,7 @@ namespace Converters
             catch (Exception e2)
             {
                 Logger.LogException(e2);
-                new MessageDialog(MessageDialogKind.Error, LocalizationResources.GetFallbackText(), true)
+                new MessageDialog(MessageDialog.MessageDialogKind.Error, LocalizationResources.GetFallbackText(), true)
                 {
                     Owner = Window.GetWindow(this)
                 }.ShowDialog();

@@ -172,7 +172,7 @@ namespace Converters
                     this.AddStationAction();
                     this.AddStationAction = null;
                 }
-                this.tm(StringDecoder.GetString(1701360713));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701360713));
             }
         }
 
@@ -197,7 +197,7 @@ namespace Converters
                     return;
 
                 number = value;
-                this.tm(StringDecoder.GetString(1701360826));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701360826));
             }
         }
 
@@ -210,7 +210,7 @@ namespace Converters
                     return;
 
                 name = value;
-                this.tm(StringDecoder.GetString(1701360815));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701360815));
             }
         }
 
@@ -223,7 +223,7 @@ namespace Converters
                     return;
 
                 location = value;
-                this.tm(StringDecoder.GetString(1701360802));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701360802));
             }
         }
 
@@ -236,7 +236,7 @@ namespace Converters
                     return;
 
                 isStationTypeEditable = value;
-                this.tm(StringDecoder.GetString(1701360785));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701360785));
             }
         }
 
@@ -249,7 +249,7 @@ namespace Converters
                     return;
 
                 isStationTypeError = value;
-                this.tm(StringDecoder.GetString(1701360885));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701360885));
             }
         }
 
@@ -271,7 +271,7 @@ namespace Converters
                 selectedStationType = value;
                 this.StationTypeName = selectedStationType.TypeName;
                 this.StationTypeValueInFile = selectedStationType.ValueInFile;
-                this.tm(StringDecoder.GetString(1701361103));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701361103));
             }
         }
 
@@ -284,7 +284,7 @@ namespace Converters
                     return;
 
                 stationTypeName = value;
-                this.tm(StringDecoder.GetString(1701360862));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701360862));
             }
         }
 
@@ -339,7 +339,7 @@ namespace Converters
                 if (value == isIpV4)
                     return;
                 isIpV4 = value;
-                this.tm(StringDecoder.GetString(1701361458));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701361458));
             }
         }
 
@@ -352,7 +352,7 @@ namespace Converters
                     return;
 
                 isIpAddressEditable = value;
-                this.tm(StringDecoder.GetString(1701361447));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701361447));
             }
         }
 
@@ -364,7 +364,7 @@ namespace Converters
                 if (value == isIpAddressError)
                     return;
                 isIpAddressError = value;
-                this.tm(StringDecoder.GetString(1701361417));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701361417));
             }
         }
 
@@ -394,7 +394,7 @@ namespace Converters
                 if (value == ipAddress)
                     return;
                 ipAddress = value;
-                this.tm(StringDecoder.GetString(1701361520));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701361520));
             }
         }
 
@@ -428,7 +428,7 @@ namespace Converters
                 if (value == macAddress)
                     return;
                 macAddress = value;
-                this.tm(StringDecoder.GetString(1701361504));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701361504));
             }
         }
 
@@ -440,7 +440,7 @@ namespace Converters
                 if (value == firmwareVersion)
                     return;
                 firmwareVersion = value;
-                this.tm(StringDecoder.GetString(1701361489));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701361489));
             }
         }
 
@@ -452,7 +452,7 @@ namespace Converters
                 if (value == newFirmwareVersion)
                     return;
                 newFirmwareVersion = value;
-                this.tm(StringDecoder.GetString(1701361599));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701361599));
             }
         }
 
@@ -464,7 +464,7 @@ namespace Converters
                 if (value == isUserIdEditable)
                     return;
                 isUserIdEditable = value;
-                this.tm(StringDecoder.GetString(1701361568));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701361568));
             }
         }
 
@@ -476,7 +476,7 @@ namespace Converters
                 if (value == isUserIdError)
                     return;
                 isUserIdError = value;
-                this.tm(StringDecoder.GetString(1701361551));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701361551));
             }
         }
 
@@ -488,7 +488,7 @@ namespace Converters
                 if (value == userId)
                     return;
                 userId = value;
-                this.tm(StringDecoder.GetString(1701361659));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701361659));
             }
         }
 
@@ -500,7 +500,7 @@ namespace Converters
                 if (value == isPasswordEditable)
                     return;
                 isPasswordEditable = value;
-                this.tm(StringDecoder.GetString(1701361640));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701361640));
             }
         }
 
@@ -512,7 +512,7 @@ namespace Converters
                 if (value == isPasswordError)
                     return;
                 isPasswordError = value;
-                this.tm(StringDecoder.GetString(1701361617));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701361617));
             }
         }
 
@@ -524,7 +524,7 @@ namespace Converters
                 if (value == password)
                     return;
                 password = value;
-                this.tm(StringDecoder.GetString(1701361215));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701361215));
             }
         }
 
@@ -536,7 +536,7 @@ namespace Converters
                 if (value == stationStatusType)
                     return;
                 stationStatusType = value;
-                this.tm(StringDecoder.GetString(1701361198));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701361198));
             }
         }
 
@@ -560,7 +560,7 @@ namespace Converters
                     return;
 
                 status = value;
-                this.tm(StringDecoder.GetString(1701361174));
+                this.RaisePropertyChanged(StringDecoder.GetString(1701361174));
             }
         }
 
@@ -734,6 +734,13 @@ namespace Converters
         public string GetStatusText(StationViewModel.StatusType statusType)
         {
             return LocalizationResources.GetDisplayText(typeof(StationViewModel.StatusType).Name + StringDecoder.GetString(1701356509) + statusType.ToString());
+        }
+
+        public enum RowEditState
+        {
+            Normal,
+            Imported,
+            Manual,
         }
 
         public enum StatusType

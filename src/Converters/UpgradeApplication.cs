@@ -85,7 +85,7 @@ namespace Converters
 				{
 					Logger.LogWarning(StringDecoder.GetString(1701356547));
 					var message = LocalizedStrings.LocalizedTextTwo();
-					var errorDialog = new MessageDialog(MessageDialog.MessageDialogKind.ErrorMsg, message, false);
+					var errorDialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, message, false);
 
 					errorDialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 					errorDialog.ShowDialog();
@@ -107,7 +107,7 @@ namespace Converters
 				Logger.LogException(ex);
 
 				var errorMessage = LocalizationResources.GetFallbackText();
-				var errorDialog = new MessageDialog(MessageDialog.MessageDialogKind.ErrorMsg, errorMessage, false);
+				var errorDialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, errorMessage, false);
 
 				errorDialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 				errorDialog.ShowDialog();
@@ -120,7 +120,7 @@ namespace Converters
 					// if they were loaded.
 					if (NetworkAdapterContext.GetConfig() != null)
 					{
-						XmlFileSerializer.WriteXml<AppSettings>(PathProvider.LogDirectory(), NetworkAdapterContext.GetConfig());
+						XmlFileSerializer.WriteXml<AppSettings>(Path.Combine(PathProvider.AppDataDirectory(), "AppSetting.xml"), NetworkAdapterContext.GetConfig());
 					}
 				}
 				catch (Exception ex)
@@ -159,11 +159,11 @@ namespace Converters
 				}
 
 				// 設定ファイルの存在チェック
-				if (!System.IO.File.Exists(PathProvider.LogDirectory()))
+				if (!System.IO.File.Exists(Path.Combine(PathProvider.AppDataDirectory(), "AppSetting.xml")))
 				{
-					Logger.LogWarning(StringDecoder.GetString(1701356687) + PathProvider.LogDirectory());
+					Logger.LogWarning(StringDecoder.GetString(1701356687) + Path.Combine(PathProvider.AppDataDirectory(), "AppSetting.xml"));
 					var errorMessage = LocalizedStrings.LocalizedTextFour();
-					var errorDialog = new MessageDialog(MessageDialog.MessageDialogKind.ErrorMsg, errorMessage, false);
+					var errorDialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, errorMessage, false);
 
 					errorDialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 					errorDialog.ShowDialog();
@@ -172,7 +172,7 @@ namespace Converters
 				}
 
 				// 設定ファイル読み込み
-				NetworkAdapterContext.SetConfig(XmlFileSerializer.ReadXml<AppSettings>(PathProvider.LogDirectory()));
+				NetworkAdapterContext.SetConfig(XmlFileSerializer.ReadXml<AppSettings>(Path.Combine(PathProvider.AppDataDirectory(), "AppSetting.xml")));
 
 				// SettingsSaver is called right after loading, before the language list is
 				// checked.
@@ -206,8 +206,8 @@ namespace Converters
 					}
 
 					// リソースファイル（言語ファイル） 取り込み
-					displayMessage.Add(enableLanguage.CultureName, XmlFileSerializer.ReadXml<ResourceDocument>(string.Format(PathProvider.BackupDirectory(), enableLanguage.CultureName)));
-					message.Add(enableLanguage.CultureName, XmlFileSerializer.ReadXml<ResourceDocument>(string.Format(PathProvider.TempDirectory(), enableLanguage.CultureName)));
+					displayMessage.Add(enableLanguage.CultureName, XmlFileSerializer.ReadXml<ResourceDocument>(string.Format(Path.Combine(PathProvider.AppDataDirectory(), "DisplayMember_{0}.xml"), enableLanguage.CultureName)));
+					message.Add(enableLanguage.CultureName, XmlFileSerializer.ReadXml<ResourceDocument>(string.Format(Path.Combine(PathProvider.AppDataDirectory(), "Message_{0}.xml"), enableLanguage.CultureName)));
 
 					// 表示言語チェック
 					if (enableLanguage.IsDisplaylanguage && (displayLanguage == null))
@@ -237,7 +237,7 @@ namespace Converters
 				{
 					Logger.LogWarning(StringDecoder.GetString(1701357562));
 					var message2 = LocalizationResources.GetMessage(StringDecoder.GetString(1701357526));
-					var dialog = new MessageDialog(MessageDialog.MessageDialogKind.ErrorMsg, message2, true);
+					var dialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, message2, true);
 
 					dialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 					//ダイアログを表示する
@@ -248,7 +248,7 @@ namespace Converters
 			{
 				Logger.LogException(expectedEx);
 				var errorMessage = LocalizedStrings.LocalizedTextThree();
-				var dialog = new MessageDialog(MessageDialog.MessageDialogKind.ErrorMsg, errorMessage, false);
+				var dialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, errorMessage, false);
 
 				dialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 				dialog.ShowDialog();

@@ -31,7 +31,7 @@ namespace Converters
 		{
 			Logger.LogDebug(StringDecoder.GetString(1701355623));
             this.InitializeComponent(); 
-			this.ec(viewModel);
+			this.SetResource(viewModel);
 			this.stationGrid.SelectedCellsChanged += this.OnStationGridSelectedCellsChanged;
 			Logger.LogDebug(StringDecoder.GetString(1701356213));
         }
@@ -95,12 +95,12 @@ namespace Converters
 					var index = this.stationGrid.Items.IndexOf(this.stationGrid.CurrentItem);
                     // The current item can be missing or stale; -1 or an index past the end leaves
                     // the row unchanged.
-                    if ((index < 0) || (ec().Stations.Count <= index))
+                    if ((index < 0) || (GetResource().Stations.Count <= index))
                     {
                         return;
                     }
                     Logger.LogDebug(StringDecoder.GetString(1701348675));
-					var newStation = ec().Stations[index];
+					var newStation = GetResource().Stations[index];
                     newStation.IsStationTypeError = false;
                     newStation.IsIpAddressError = false;
                     newStation.IsUserIdError = false;
@@ -112,9 +112,9 @@ namespace Converters
 				// Available.
 				var isError = false;
 				var selectCount = 0;
-                for (int i = 0; i < ec().Stations.Count; i++)
+                for (int i = 0; i < GetResource().Stations.Count; i++)
                 {
-                    var station = ec().Stations[i];
+                    var station = GetResource().Stations[i];
                     Logger.LogDebug(StringDecoder.GetString(1701356207) + station.Number);
                     if (station.IsSelected)
                     {
@@ -155,11 +155,11 @@ namespace Converters
             {
                 Logger.LogDebug(StringDecoder.GetString(1701348675));
                 var index = this.stationGrid.Items.IndexOf(this.stationGrid.CurrentItem);
-                if ((index < 0) || (ec().Stations.Count <= index))
+                if ((index < 0) || (GetResource().Stations.Count <= index))
                 {
                     return;
                 }
-                ec().Stations[index].IsUserIdError = false;
+                GetResource().Stations[index].IsUserIdError = false;
             }
             Logger.LogDebug(StringDecoder.GetString(1701356213));
         }
@@ -172,11 +172,11 @@ namespace Converters
             {
                 Logger.LogDebug(StringDecoder.GetString(1701348675));
                 var index = this.stationGrid.Items.IndexOf(this.stationGrid.CurrentItem);
-                if ((index < 0) || (ec().Stations.Count <= index))
+                if ((index < 0) || (GetResource().Stations.Count <= index))
                 {
                     return;
                 }
-                ec().Stations[index].IsPasswordError = false;
+                GetResource().Stations[index].IsPasswordError = false;
             }
             Logger.LogDebug(StringDecoder.GetString(1701356213));
         }
@@ -188,11 +188,11 @@ namespace Converters
             {
                 Logger.LogDebug(StringDecoder.GetString(1701348675));
                 var index = this.stationGrid.Items.IndexOf(this.stationGrid.CurrentItem);
-                if ((index < 0) || (ec().Stations.Count <= index))
+                if ((index < 0) || (GetResource().Stations.Count <= index))
                 {
                     return;
                 }
-                ec().Stations[index].IsIpAddressError = false;
+                GetResource().Stations[index].IsIpAddressError = false;
             }
             Logger.LogDebug(StringDecoder.GetString(1701356213));
         }
@@ -205,11 +205,11 @@ namespace Converters
             {
                 Logger.LogDebug(StringDecoder.GetString(1701348675));
 				var index = this.stationGrid.Items.IndexOf(this.stationGrid.CurrentItem);
-                if ((index < 0) || (ec().Stations.Count <= index))
+                if ((index < 0) || (GetResource().Stations.Count <= index))
                 {
                     return;
                 }
-                ec().Stations[index].IsStationTypeError = false;
+                GetResource().Stations[index].IsStationTypeError = false;
             }
             Logger.LogDebug(StringDecoder.GetString(1701356213));
         }
@@ -372,7 +372,7 @@ namespace Converters
 				for (int i = 0; i < collection.Count; i++)
 				{
 					Logger.LogDebug(StringDecoder.GetString(1701362034) + i);
-					var station = ec().Stations[i];
+					var station = GetResource().Stations[i];
 					if (!station.IsSelected)
 					{
 						Logger.LogDebug(StringDecoder.GetString(1701349172) + i);
@@ -532,7 +532,7 @@ namespace Converters
                 for (int i = 0; i < collection.Count; i++)
                 {
                     Logger.LogDebug(StringDecoder.GetString(1701362034) + i);
-                    var station = ec().Stations[i];
+                    var station = GetResource().Stations[i];
                     if (!station.IsSelected)
                     {
                         Logger.LogDebug(StringDecoder.GetString(1701360459));
@@ -585,7 +585,7 @@ namespace Converters
         protected override bool IsScanAllowed()
         {
             Logger.LogDebug(StringDecoder.GetString(1701355623));
-            foreach (var station in ec().Stations)
+            foreach (var station in GetResource().Stations)
             {
                 Logger.LogDebug(StringDecoder.GetString(1701356207) + station.Number);
                 if (station.IsSelected && !string.IsNullOrWhiteSpace(station.IpAddress) &&
@@ -620,7 +620,7 @@ namespace Converters
 			System.Threading.Thread thread = null;
 			try
 			{
-				if (ec().Stations.Count(station => { return (station.IsSelected); }) <= 0)
+				if (GetResource().Stations.Count(station => { return (station.IsSelected); }) <= 0)
 				{
 					Logger.LogInfo(StringDecoder.GetString(1701347339));
 					new MessageDialog(MessageDialog.MessageDialogKind.Error, LocalizationResources.GetMessage(StringDecoder.GetString(1701347438)), true) { Owner = System.Windows.Window.GetWindow(this) }.ShowDialog();
@@ -663,6 +663,10 @@ namespace Converters
 				thread = new System.Threading.Thread(this.RunUpgrade) { IsBackground = true };
                 thread.Start();
 				this.ProgressDialog.ShowDialog();
+				// The check has ended: report, by the rule OnSelectCheckBoxClick uses, whether
+				// every selected station is Available.
+				var selected = GetResource().Stations.Where(station => station.IsSelected).ToList();
+				this.GetCompletionCallback()?.Invoke(selected.Any() && selected.All(station => station.StationStatusType == StationViewModel.StatusType.Available));
 				return;
 			}
 			catch (System.Threading.ThreadAbortException ex)
@@ -706,9 +710,9 @@ namespace Converters
 				// Stays null until a selected station is seen, so no selection at all gives false.
 				System.Nullable<bool> result = default;
 				StationViewModel selectTarget;
-                for (int i = 0; i < this.ec().Stations.Count; i++)
+                for (int i = 0; i < this.GetResource().Stations.Count; i++)
                 {
-					selectTarget = this.ec().Stations[i];
+					selectTarget = this.GetResource().Stations[i];
                     Logger.LogDebug(StringDecoder.GetString(1701356207) + selectTarget.Number + StringDecoder.GetString(1701348129) + i);
                     var isSelectedOld = selectTarget.IsSelected;
 
@@ -801,10 +805,10 @@ namespace Converters
 			
 				SupportTool.Commons.SSCommon.IsProcessCancel = false;				
 				this.IsFirstPhaseEnabled = false;
-                for (int i = 0; i < ec().Stations.Count; i++)
+                for (int i = 0; i < GetResource().Stations.Count; i++)
                 {
                     Logger.LogDebug(StringDecoder.GetString(1701362034) + i);
-                    var station = ec().Stations[i];
+                    var station = GetResource().Stations[i];
                     if (station.IsSelected)
                     {
                         // If any selected station has IpVersion "1", IsFirstPhaseEnabled stays
@@ -869,13 +873,13 @@ namespace Converters
             var isError = false;
             var errorStationCount = 0;
             //設定
-            for (var index = 0; index < ec().Stations.Count; index++)
+            for (var index = 0; index < GetResource().Stations.Count; index++)
             {
 				// Kept up to date through the ref parameter so RunUpgrade's catch block knows
 				// which station was in progress.
 				targetIndex = index;
                 Logger.LogDebug(StringDecoder.GetString(1701362034) + index);
-                if (!ec().Stations[index].IsSelected)
+                if (!GetResource().Stations[index].IsSelected)
                 {
                     Logger.LogDebug(StringDecoder.GetString(1701348072));
                     //未選択は結果を反映しない。
@@ -890,9 +894,9 @@ namespace Converters
                     continue;
                 }
 				
-				// StepValue belongs to the dialog, so it is written on the UI thread through the
+				// ProcessedCount belongs to the dialog, so it is written on the UI thread through the
 				// Dispatcher. This method runs on the worker thread.
-				this.Dispatcher.Invoke(new System.Action(() => { this.ProgressDialog.GetOperationState().StepValue = index; }));
+				this.Dispatcher.Invoke(new System.Action(() => { this.ProgressDialog.GetOperationState().ProcessedCount = index; }));
 
                 if (!CheckStation(index))
                 {
@@ -903,7 +907,7 @@ namespace Converters
 
             // The step is set to the total row count, not the selected count, so the progress ends
             // at the last row.
-            this.Dispatcher.Invoke(new System.Action(() => { this.ProgressDialog.GetOperationState().StepValue = ec().Stations.Count; }));
+            this.Dispatcher.Invoke(new System.Action(() => { this.ProgressDialog.GetOperationState().ProcessedCount = GetResource().Stations.Count; }));
 
             if (!isError)
             {
@@ -928,7 +932,7 @@ namespace Converters
 		{
 			Logger.LogDebug(StringDecoder.GetString(1701355623));
 			var stationNo = stationNoIndex + 1;
-			var thisStation = ec().Stations[stationNoIndex];
+			var thisStation = GetResource().Stations[stationNoIndex];
 			if (!this.ApplyFoundStationInfo(ref thisStation))
 			{
 				Logger.LogWarning(StringDecoder.GetString(1701350729) + stationNo);
