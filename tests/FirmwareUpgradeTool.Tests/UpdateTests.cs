@@ -6,6 +6,7 @@ public class UpdateTests
     [Fact]
     public void InactiveStationIsNeverCompatible()
     {
+        TestData.LoadConfig();
         var entry = new AdapterItem();
         entry.SetInfo(new StationViewModel { FirmwareVersion = "9.10" });
         entry.SetIsActive(false);
