@@ -18,6 +18,8 @@ namespace Converters
             if (resource != null)
             {
                 SetResource(resource);
+                // The grid shows the resource's stations.
+                DataContext = resource;
             }
 
             Logger.LogDebug(StringDecoder.GetString(1701356213));
