@@ -107,30 +107,7 @@ namespace Converters
                     newStation.IsPasswordError = false;
                 }
 
-				// Stops at the first selected station that is not Available. The callback gets
-				// true only if at least one station is selected and every selected one is
-				// Available.
-				var isError = false;
-				var selectCount = 0;
-                for (int i = 0; i < GetResource().Stations.Count; i++)
-                {
-                    var station = GetResource().Stations[i];
-                    Logger.LogDebug(StringDecoder.GetString(1701356207) + station.Number);
-                    if (station.IsSelected)
-                    {
-                        Logger.LogDebug(StringDecoder.GetString(1701348767));
-                        selectCount += 1;
-
-                        if (station.StationStatusType != StationViewModel.StatusType.Available)
-                        {
-                            Logger.LogDebug(StringDecoder.GetString(1701348857));
-                            isError = true;
-                            break;
-                        }
-                    }
-                }
-
-                this.GetCompletionCallback()?.Invoke(!isError && (selectCount > 0));
+                this.GetCompletionCallback()?.Invoke(this.IsSelectionAvailable());
             }
             catch (System.Exception ex)
             {
@@ -141,6 +118,37 @@ namespace Converters
             {
                 Logger.LogDebug(StringDecoder.GetString(1701356213));
             }
+        }
+
+        /// <summary>
+        /// Reported through the completion callback after a selection change and after a check.
+        /// </summary>
+        private bool IsSelectionAvailable()
+        {
+			// Stops at the first selected station that is not Available. The result is
+			// true only if at least one station is selected and every selected one is
+			// Available.
+			var isError = false;
+			var selectCount = 0;
+            for (int i = 0; i < GetResource().Stations.Count; i++)
+            {
+                var station = GetResource().Stations[i];
+                Logger.LogDebug(StringDecoder.GetString(1701356207) + station.Number);
+                if (station.IsSelected)
+                {
+                    Logger.LogDebug(StringDecoder.GetString(1701348767));
+                    selectCount += 1;
+
+                    if (station.StationStatusType != StationViewModel.StatusType.Available)
+                    {
+                        Logger.LogDebug(StringDecoder.GetString(1701348857));
+                        isError = true;
+                        break;
+                    }
+                }
+            }
+
+            return !isError && (selectCount > 0);
         }
 
         /// <summary>
@@ -663,10 +671,8 @@ namespace Converters
 				thread = new System.Threading.Thread(this.RunUpgrade) { IsBackground = true };
                 thread.Start();
 				this.ProgressDialog.ShowDialog();
-				// The check has ended: report, by the rule OnSelectCheckBoxClick uses, whether
-				// every selected station is Available.
-				var selected = GetResource().Stations.Where(station => station.IsSelected).ToList();
-				this.GetCompletionCallback()?.Invoke(selected.Any() && selected.All(station => station.StationStatusType == StationViewModel.StatusType.Available));
+				// The check has ended: report whether the selection can be upgraded now.
+				this.GetCompletionCallback()?.Invoke(this.IsSelectionAvailable());
 				return;
 			}
 			catch (System.Threading.ThreadAbortException ex)
