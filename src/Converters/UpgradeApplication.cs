@@ -21,6 +21,9 @@ namespace Converters
 	{
 		private static Mutex _ATMutex;
 
+		// 設定ファイル（起動時に Config フォルダからコピーされる）
+		private static readonly string SettingFilePath = Path.Combine(PathProvider.AppDataDirectory(), "AppSetting.xml");
+
 		/// <summary>
 		/// STA is required here because the WPF windows and dialogs are created on this thread.
 		/// </summary>
@@ -120,7 +123,7 @@ namespace Converters
 					// if they were loaded.
 					if (NetworkAdapterContext.GetConfig() != null)
 					{
-						XmlFileSerializer.WriteXml<AppSettings>(Path.Combine(PathProvider.AppDataDirectory(), "AppSetting.xml"), NetworkAdapterContext.GetConfig());
+						XmlFileSerializer.WriteXml<AppSettings>(SettingFilePath, NetworkAdapterContext.GetConfig());
 					}
 				}
 				catch (Exception ex)
@@ -159,9 +162,9 @@ namespace Converters
 				}
 
 				// 設定ファイルの存在チェック
-				if (!System.IO.File.Exists(Path.Combine(PathProvider.AppDataDirectory(), "AppSetting.xml")))
+				if (!System.IO.File.Exists(SettingFilePath))
 				{
-					Logger.LogWarning(StringDecoder.GetString(1701356687) + Path.Combine(PathProvider.AppDataDirectory(), "AppSetting.xml"));
+					Logger.LogWarning(StringDecoder.GetString(1701356687) + SettingFilePath);
 					var errorMessage = LocalizedStrings.LocalizedTextFour();
 					var errorDialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, errorMessage, false);
 
@@ -172,7 +175,7 @@ namespace Converters
 				}
 
 				// 設定ファイル読み込み
-				NetworkAdapterContext.SetConfig(XmlFileSerializer.ReadXml<AppSettings>(Path.Combine(PathProvider.AppDataDirectory(), "AppSetting.xml")));
+				NetworkAdapterContext.SetConfig(XmlFileSerializer.ReadXml<AppSettings>(SettingFilePath));
 
 				// SettingsSaver is called right after loading, before the language list is
 				// checked.
