@@ -75,7 +75,6 @@ namespace SupportTool.Transmissions
                 target = new IPEndPoint(group, port);
             }
 
-            m_UDPClient.Client.ReceiveTimeout = waitMs;
             if (SupportData.bCommunicationWriteLog)
             {
                 SSCommon.WriteLog("[SEND] " + Encoding.UTF8.GetString(msg).Trim() + " -> " + target);
