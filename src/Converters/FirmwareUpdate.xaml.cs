@@ -34,7 +34,12 @@ namespace Converters
         /// </summary>
         private Dictionary<string, bool> parallelStatusList;
         /// <summary>
-        /// Only ever set to true by worker threads, and read after the progress dialog closes.
+        /// Held while a pool thread records a station's result and counts it as processed.
+        /// </summary>
+        private readonly object lockObjStatus = new object();
+        /// <summary>
+        /// Only ever set to true, by worker threads on a failure or cancel and by StartProcess on
+        /// an exception, and read after the progress dialog closes.
         /// </summary>
         private bool isFailed;
 
@@ -71,8 +76,8 @@ namespace Converters
 
         #region Event
         /// <summary>
-        /// Work items queued but not finished. Each accessor locks only its own read or write, so
-        /// an increment here is two separately locked steps.
+        /// Work items queued but not finished. Increments and decrements take lockObjSend for the
+        /// whole read and write.
         /// </summary>
         static int countSend = 0;
         static object lockObjSend = new object();
@@ -236,7 +241,7 @@ namespace Converters
                 // ParallelCount 4 sets the worker maximum to 8.
                 if (minWorkerThreads > NetworkAdapterContext.GetConfig().FirmwareUpgradeMaxThreads)
                 {
-                    ThreadPool.SetMinThreads(NetworkAdapterContext.GetConfig().FirmwareUpgradeMaxThreads, maxWorkerCompletionPortThreads);
+                    ThreadPool.SetMinThreads(NetworkAdapterContext.GetConfig().FirmwareUpgradeMaxThreads, minWorkerCompletionPortThreads);
                 }
                 ThreadPool.SetMaxThreads(NetworkAdapterContext.GetConfig().FirmwareUpgradeMaxThreads * 2, maxWorkerCompletionPortThreads);
 
@@ -252,7 +257,10 @@ namespace Converters
                     {
                         Thread.Sleep(10);
                     }
-                    CountSend(CountSend() + 1);
+                    lock (lockObjSend)
+                    {
+                        countSend++;
+                    }
                     ThreadPool.QueueUserWorkItem(this.DoFirmUpdate, entry);
                 }
 
@@ -274,7 +282,8 @@ namespace Converters
             catch (Exception e)
             {
                 Logger.LogException(e);
-                throw e;
+                // Reported by LoadProcess once the finally block below lets the dialog close.
+                isFailed = true;
             }
             finally
             {
@@ -314,9 +323,13 @@ namespace Converters
             if (this.processingDialog.GetOperationState().IsCancelClicked)
             {
                 Logger.LogDebug(StringDecoder.GetString(1701349783));
-                this.parallelStatusList.Add(IpAddress, false);
-                this.control.ApplyStatus(StationViewModel.StatusType.Abort, dispIndex, StringDecoder.GetString(1701361273), true);
-                this.processingDialog.GetOperationState().ProcessedCount += 1;
+                isFailed = true;
+                lock (lockObjStatus)
+                {
+                    this.parallelStatusList.Add(IpAddress, false);
+                    this.control.ApplyStatus(StationViewModel.StatusType.Abort, dispIndex, StringDecoder.GetString(1701361273), true);
+                    this.processingDialog.GetOperationState().ProcessedCount += 1;
+                }
                 Thread.Sleep(1);
 
                 isCancel = true;
@@ -360,9 +373,9 @@ namespace Converters
                 FirmwareLoader loader;
 
                 // When this returns false, DoFtpDownload has already recorded the result (skipped
-                // or failed).
+                // or failed), so only an uploaded station is checked for cancel here.
                 result = DoFtpDownload(entry);
-                if (CheckProcessCanceled(entry.GetInfo().IpAddress, entry.Index))
+                if (result && CheckProcessCanceled(entry.GetInfo().IpAddress, entry.Index))
                 {
                     Logger.LogInfo(StringDecoder.GetString(1701350213) + entry.Index);
                     return;
@@ -405,8 +418,11 @@ namespace Converters
                     }
                 }
 
-                this.parallelStatusList.Add(entry.GetInfo().IpAddress, result);
-                this.processingDialog.GetOperationState().ProcessedCount += 1;
+                lock (lockObjStatus)
+                {
+                    this.parallelStatusList.Add(entry.GetInfo().IpAddress, result);
+                    this.processingDialog.GetOperationState().ProcessedCount += 1;
+                }
 
                 Thread.Sleep(1);
             }
@@ -429,14 +445,27 @@ namespace Converters
             catch (Exception e)
             {
                 Logger.LogException(e);
-                throw e;
+                // Recorded as failed unless the station's result was recorded before the exception.
+                isFailed = true;
+                lock (lockObjStatus)
+                {
+                    if (!this.parallelStatusList.ContainsKey(entry.GetInfo().IpAddress))
+                    {
+                        this.parallelStatusList.Add(entry.GetInfo().IpAddress, false);
+                        this.control.ApplyStatus(StationViewModel.StatusType.Failed, entry.Index, StringDecoder.GetString(1701361273), true);
+                        this.processingDialog.GetOperationState().ProcessedCount += 1;
+                    }
+                }
             }
             finally
             {
                 // Releases the throttle slot; the guard keeps the counter from going below zero.
-                if (CountSend() > 0)
+                lock (lockObjSend)
                 {
-                    CountSend(CountSend() - 1);
+                    if (countSend > 0)
+                    {
+                        countSend--;
+                    }
                 }
                 if (ftp != null)
                 {
@@ -501,9 +530,12 @@ namespace Converters
             {
                 Logger.LogDebug(StringDecoder.GetString(1701349887) + station.Number + StringDecoder.GetString(1701356287) + entry.Index);
                 // A station that needs no update counts as a success.
-                this.parallelStatusList.Add(station.IpAddress, true);
-                this.control.ApplyStatus(StationViewModel.StatusType.NoNeedToUpdate, entry.Index, station.FirmwareVersion, true);
-                this.processingDialog.GetOperationState().ProcessedCount += 1;
+                lock (lockObjStatus)
+                {
+                    this.parallelStatusList.Add(station.IpAddress, true);
+                    this.control.ApplyStatus(StationViewModel.StatusType.NoNeedToUpdate, entry.Index, station.FirmwareVersion, true);
+                    this.processingDialog.GetOperationState().ProcessedCount += 1;
+                }
                 return false;
             }
 
@@ -526,9 +558,12 @@ namespace Converters
             {
                 Logger.LogDebug(StringDecoder.GetString(1701349475) + station.Number + StringDecoder.GetString(1701349401) + station.FirmwareVersion + StringDecoder.GetString(1701356287) + entry.Index);
                 isFailed = true;
-                this.parallelStatusList.Add(station.IpAddress, false);
-                this.control.ApplyStatus(StationViewModel.StatusType.Failed, entry.Index, StringDecoder.GetString(1701361273), true);
-                this.processingDialog.GetOperationState().ProcessedCount += 1;
+                lock (lockObjStatus)
+                {
+                    this.parallelStatusList.Add(station.IpAddress, false);
+                    this.control.ApplyStatus(StationViewModel.StatusType.Failed, entry.Index, StringDecoder.GetString(1701361273), true);
+                    this.processingDialog.GetOperationState().ProcessedCount += 1;
+                }
                 return false;
             }
 
