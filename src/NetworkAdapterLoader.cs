@@ -19,8 +19,8 @@ public sealed class NetworkAdapterLoader
                 if (networkInterface.OperationalStatus == OperationalStatus.Up && networkInterface.NetworkInterfaceType != NetworkInterfaceType.Loopback
                     && networkInterface.NetworkInterfaceType != NetworkInterfaceType.Tunnel)
                 {
-                    string ipv4, ipv6, linkLocal;
-                    GetAddresses(networkInterface, out ipv4, out ipv6, out linkLocal);
+                    string ipv4, subnet, ipv6, linkLocal;
+                    GetAddresses(networkInterface, out ipv4, out subnet, out ipv6, out linkLocal);
                     // The selection match is an ordinal, case-sensitive comparison with the
                     // adapter name; a null selectedName selects nothing here.
                     NetworkAdapter adapter = new NetworkAdapter { IsSelected = networkInterface.Name.Equals(selectedName) };
@@ -31,8 +31,9 @@ public sealed class NetworkAdapterLoader
                     adapter.Driver(networkInterface.Description);
                     adapter.Vendor(networkInterface.NetworkInterfaceType.ToString());
                     adapter.Ipv4Address(ipv4);
-                    adapter.Subnet(ipv6);
-                    adapter.Ipv6Address(linkLocal);
+                    adapter.Subnet(subnet);
+                    // The manually set IPv6 address, else the one with the link-layer suffix.
+                    adapter.Ipv6Address(ipv6 ?? linkLocal);
                     adapters.Add(adapter);
                 }
             }
@@ -53,19 +54,21 @@ public sealed class NetworkAdapterLoader
         return adapters;
     }
 
-    private static void GetAddresses(System.Net.NetworkInformation.NetworkInterface networkInterface, out string ipv4, out string ipv6, out string linkLocal)
+    private static void GetAddresses(System.Net.NetworkInformation.NetworkInterface networkInterface, out string ipv4, out string subnet, out string ipv6, out string linkLocal)
     {
         ipv4 = null;
+        subnet = null;
         ipv6 = null;
         linkLocal = null;
         if (networkInterface == null)
             return;
-        System.Net.IPAddress ipv4Address, ipv6Address, linkLocalAddress;
+        System.Net.IPAddress ipv4Address, ipv4Mask, ipv6Address, linkLocalAddress;
         bool supportsIpv6;
         bool supportsIpv4 = networkInterface.Supports(System.Net.NetworkInformation.NetworkInterfaceComponent.IPv4);
         supportsIpv6 = networkInterface.Supports(System.Net.NetworkInformation.NetworkInterfaceComponent.IPv6);
         System.Net.NetworkInformation.UnicastIPAddressInformationCollection addresses = networkInterface.GetIPProperties().UnicastAddresses;
         ipv4Address = null;
+        ipv4Mask = null;
         ipv6Address = null;
         linkLocalAddress = null;
         // When an interface has several addresses of a kind, the last one in the collection wins.
@@ -74,6 +77,7 @@ public sealed class NetworkAdapterLoader
             if (address.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork)
             {
                 ipv4Address = address.Address;
+                ipv4Mask = address.IPv4Mask;
             }
             else if (address.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6)
             {
@@ -88,7 +92,10 @@ public sealed class NetworkAdapterLoader
         // An address is reported only when the interface also supports that protocol; otherwise
         // the output stays null.
         if (supportsIpv4 && ipv4Address != null)
+        {
             ipv4 = ipv4Address.ToString();
+            subnet = ipv4Mask?.ToString();
+        }
         if (supportsIpv6 && ipv6Address != null)
             ipv6 = ipv6Address.ToString();
         if (supportsIpv6 && linkLocalAddress != null)

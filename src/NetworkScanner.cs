@@ -260,8 +260,8 @@ public class NetworkScanner : ModeView
     private void WaitForIpv4Search()
     {
         Logger.LogInfo("IPv4の機器検索の完了を待ちます。");
-        // Busy-waits in 1 ms steps with no timeout; it only ends once ReceiveSearchResponses sets
-        // the flag in its finally block.
+        // Busy-waits in 1 ms steps with no timeout; it only ends once ReceiveSearchResponses or
+        // SearchEquipment sets the flag in its finally block.
         while (!_dialogCompleted)
         {
             Logger.LogDebug("IPv4の機器検索が完了するまで待ちます。");
@@ -324,8 +324,8 @@ public class NetworkScanner : ModeView
         {
             Logger.LogException(soketExcept);
             // A socket failure cancels the whole process and shows the user a message; it is not
-            // rethrown, so the completion flag set by the receive thread may never be set if that
-            // thread was not started.
+            // rethrown. The finally block sets the completion flag, in case the receive thread
+            // was not started.
             this.Dispatcher.Invoke(new Action(() =>
             {
                 SSCommon.IsProcessCancel = true;
@@ -342,8 +342,8 @@ public class NetworkScanner : ModeView
         }
         catch (Exception ex)
         {
+            // Not rethrown: this runs on its own thread, where nothing above would catch it.
             Logger.LogException(ex);
-            throw ex;
         }
         finally
         {
@@ -353,6 +353,8 @@ public class NetworkScanner : ModeView
             // reading from a closed socket.
             timerThread?.Abort();
             timerThread = null;
+            // Lets the waiting loop in StartScan end on every exit.
+            _dialogCompleted = true;
 
             Logger.LogDebug("終了");
         }
@@ -391,8 +393,8 @@ public class NetworkScanner : ModeView
         }
         catch (Exception ex)
         {
+            // Not rethrown: this thread has no handler above it.
             Logger.LogException(ex);
-            throw ex;
         }
         finally
         {

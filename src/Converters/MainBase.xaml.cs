@@ -327,12 +327,12 @@ namespace Converters
                 LocalizationResources.LocalizeVisualTree(this);
 
                 // The combo box is assumed to hold NetworkAdapter items. With nothing selected,
-                // adapter is null and the catch shows the generic error dialog.
+                // adapter is null and both texts are left empty.
                 NetworkAdapter adapter = (NetworkAdapter)stationTypeComboBox.SelectedItem;
 
-                stationTypeNameText.Text = adapter.Ipv4Address();
+                stationTypeNameText.Text = adapter?.Ipv4Address();
 
-                stationTypeDescriptionText.Text = adapter.Subnet();
+                stationTypeDescriptionText.Text = adapter?.Subnet();
 
                 upgradeView.SetCompletionCallback(GetCompletionCallback());
             }

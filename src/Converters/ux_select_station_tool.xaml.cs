@@ -352,7 +352,7 @@ namespace Converters
                 Logger.LogDebug(StringDecoder.GetString(1701348598));
                 return;
             }
-            var row = (System.Windows.Controls.DataGridRow)this.stationGrid.ItemContainerGenerator.ContainerFromIndex(selectedRow);
+            var row = (System.Windows.Controls.DataGridRow)this.stationGrid.ItemContainerGenerator.ContainerFromIndex(selectedRow + increase);
             // GetCellContent returns the templated content, and its Parent is the DataGridCell
             // that receives focus.
             var cell = (System.Windows.Controls.DataGridCell)this.stationGrid.Columns[column].GetCellContent(row).Parent;
@@ -951,7 +951,10 @@ namespace Converters
 			{
 				// Ping.Send throws on a null or unresolvable address and on some network errors.
 				// These are treated the same as a failed reply.
-				result = new Ping().Send(thisStation.IpAddress);				
+				using (var ping = new Ping())
+				{
+					result = ping.Send(thisStation.IpAddress);
+				}				
 			}
 			catch (System.Exception ex)
 			{
@@ -1130,10 +1133,10 @@ namespace Converters
 
         /// <summary>
         /// Searches the visual tree depth first and focuses the first hit-test-visible TextBox,
-        /// ComboBox or CheckBox it finds. Input controls that cannot be hit are not searched
-        /// inside, because TryFocusInput sets ret to false for them.
+        /// ComboBox or CheckBox it finds, and tells whether it found one. Input controls that cannot
+        /// be hit are not searched inside, because TryFocusInput sets ret to false for them.
         /// </summary>
-        private void FocusFirstInput(System.Windows.DependencyObject controls)
+        private bool FocusFirstInput(System.Windows.DependencyObject controls)
         {
             Logger.LogDebug(StringDecoder.GetString(1701355623));
             try
@@ -1147,14 +1150,18 @@ namespace Converters
                     if (TryFocusInput(thisObject, ref ret))
                     {
                         Logger.LogDebug(StringDecoder.GetString(1701351317));
-                        return;
+                        return true;
                     }
                     else if (ret && System.Windows.Media.VisualTreeHelper.GetChildrenCount(thisObject) > 0)
                     {
                         Logger.LogDebug(StringDecoder.GetString(1701351409));
-						FocusFirstInput(thisObject);
+						if (FocusFirstInput(thisObject))
+						{
+							return true;
+						}
                     }
                 }
+                return false;
             }
             catch (System.Exception ex)
             {
