@@ -10,7 +10,7 @@ using System.Net.NetworkInformation;
 namespace Converters
 {
     /// <summary>
-    /// ux_select_station_tool.xaml の相互作用ロジック
+    /// StationUpgradeWindow.xaml の相互作用ロジック
     /// </summary>
 	public sealed partial class StationUpgradeWindow : NetworkScanner
     {

@@ -8,7 +8,7 @@ using System.Windows.Controls;
 namespace Converters
 {
     /// <summary>
-    /// MainBase.xaml の相互作用ロジック
+    /// MainWindow2.xaml の相互作用ロジック
     /// </summary>
     public sealed partial class MainWindow2 : ModeView
     {

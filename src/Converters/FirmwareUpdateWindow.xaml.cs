@@ -11,7 +11,7 @@ using static SupportTool.Transmissions.TransConst;
 namespace Converters
 {
     /// <summary>
-    /// FirmwareUpdate.xaml の相互作用ロジック
+    /// FirmwareUpdateWindow.xaml の相互作用ロジック
     /// </summary>
     public sealed partial class FirmwareUpdateWindow : ModeView
     {
