@@ -51,7 +51,7 @@ namespace Converters
         /// the array is long enough, so a short line leaves the later fields unset instead of
         /// throwing.
         /// </summary>
-        public StationViewModel(string[] arrLine)
+        public StationViewModel(string[] fields)
         {
             try
             {
@@ -59,35 +59,35 @@ namespace Converters
                 // apply before any field is filled.
                 this.RowMode = StationViewModel.RowEditState.Imported;
 
-                if (arrLine.Length > 1)
+                if (fields.Length > 1)
                 {
-                    this.MacAddress = arrLine[1].Replace(StringDecoder.GetString(1701355631), string.Empty);
+                    this.MacAddress = fields[1].Replace(StringDecoder.GetString(1701355631), string.Empty);
                 }
 
-                if (arrLine.Length > 2)
+                if (fields.Length > 2)
                 {
-                    string transMode = arrLine[2].Replace(StringDecoder.GetString(1701355631), string.Empty);
+                    string transMode = fields[2].Replace(StringDecoder.GetString(1701355631), string.Empty);
                     // Only two transport codes map to one IP version value; anything else,
                     // including an unknown code, falls to the other value.
                     this.IpVersion = (StringDecoder.GetString(1701360737).Equals(transMode) || StringDecoder.GetString(1701360729).Equals(transMode)) ? StringDecoder.GetString(1701360721) : StringDecoder.GetString(1701360729);
                 }
 
-                if (arrLine.Length > 3)
+                if (fields.Length > 3)
                 {
-                    this.IpAddress = arrLine[3].Replace(StringDecoder.GetString(1701355631), string.Empty);
+                    this.IpAddress = fields[3].Replace(StringDecoder.GetString(1701355631), string.Empty);
                 }
 
-                if (arrLine.Length > 5)
+                if (fields.Length > 5)
                 {
                     // Column 12, when present, takes precedence for the station type; column 5 is
                     // the fallback used only when column 12 is missing or matches no known type
                     // key.
-                    if (arrLine.Length > 12)
+                    if (fields.Length > 12)
                     {
-                        string stationTypeSN = arrLine[12].Replace(StringDecoder.GetString(1701355631), string.Empty);
+                        string stationTypeKey = fields[12].Replace(StringDecoder.GetString(1701355631), string.Empty);
                         // TypeKey.Equals is called on each configured type, so a type with a null
                         // TypeKey would throw here.
-                        this.SelectedStationType = this.StationTypes.FirstOrDefault(stationType => stationType.TypeKey.Equals(stationTypeSN));
+                        this.SelectedStationType = this.StationTypes.FirstOrDefault(stationType => stationType.TypeKey.Equals(stationTypeKey));
                     }
 
                     // Column 5 is consulted only if nothing was selected yet. The
@@ -95,29 +95,29 @@ namespace Converters
                     // leaves the type unset without error.
                     if (this.SelectedStationType == null)
                     {
-                        string typeKeyValue = arrLine[5].Replace(StringDecoder.GetString(1701355631), string.Empty);
+                        string typeKeyValue = fields[5].Replace(StringDecoder.GetString(1701355631), string.Empty);
                         this.SelectedStationType = this.StationTypes.FirstOrDefault(stationType => stationType.TypeKey.Equals(typeKeyValue));
                     }
                 }
 
-                if (arrLine.Length > 7)
+                if (fields.Length > 7)
                 {
-                    this.Name = arrLine[7].Replace(StringDecoder.GetString(1701355631), string.Empty);
+                    this.Name = fields[7].Replace(StringDecoder.GetString(1701355631), string.Empty);
                 }
 
-                if (arrLine.Length > 9)
+                if (fields.Length > 9)
                 {
-                    this.Number = arrLine[9].Replace(StringDecoder.GetString(1701355631), string.Empty);
+                    this.Number = fields[9].Replace(StringDecoder.GetString(1701355631), string.Empty);
                 }
 
-                if (arrLine.Length > 10)
+                if (fields.Length > 10)
                 {
-                    this.Location = arrLine[10].Replace(StringDecoder.GetString(1701355631), string.Empty);
+                    this.Location = fields[10].Replace(StringDecoder.GetString(1701355631), string.Empty);
                 }
 
-                if (arrLine.Length > 11)
+                if (fields.Length > 11)
                 {
-                    this.FirmwareVersion = arrLine[11].Replace(StringDecoder.GetString(1701355631), string.Empty);
+                    this.FirmwareVersion = fields[11].Replace(StringDecoder.GetString(1701355631), string.Empty);
                 }
             }
             catch (Exception)
@@ -577,7 +577,7 @@ namespace Converters
                 // decides.
                 if (Regex.IsMatch(version, StringDecoder.GetString(1701361163)))
                 {
-                    return allowLabelVersion ? true : false;
+                    return allowLabelVersion;
                 }
 
                 double targetVersionValue;
@@ -592,7 +592,7 @@ namespace Converters
                 // through 9.19 are never treated as upgrades.
                 if (StringDecoder.GetString(1701361273).Equals(this.FirmwareVersion))
                 {
-                    if (StringDecoder.GetString(1701361265).Equals(this.SelectedStationType.TypeKey) && actualVersionValue >= 9 && actualVersionValue <= 9.19)
+                    if (StringDecoder.GetString(1701361265).Equals(this.SelectedStationType.TypeKey) && actualVersionValue >= StationType.NA_MIN_VERSION && actualVersionValue <= StationType.NA_CRYPT_START_VERSION)
                     {
                         return false;
                     }
@@ -602,12 +602,12 @@ namespace Converters
 
                 if (Regex.IsMatch(this.FirmwareVersion, StringDecoder.GetString(1701361163)))
                 {
-                    if (StringDecoder.GetString(1701361265).Equals(this.SelectedStationType.TypeKey) && actualVersionValue >= 9 && actualVersionValue <= 9.19)
+                    if (StringDecoder.GetString(1701361265).Equals(this.SelectedStationType.TypeKey) && actualVersionValue >= StationType.NA_MIN_VERSION && actualVersionValue <= StationType.NA_CRYPT_START_VERSION)
                     {
                         return false;
                     }
 
-                    return actualVersionValue > targetVersionValue ? true : false;
+                    return actualVersionValue > targetVersionValue;
                 }
 
                 double currentVersionValue;
@@ -618,15 +618,15 @@ namespace Converters
                 // For that type, a current version of 9 or more is judged inside the 9 to 9.19
                 // band instead of against the target. For example, current 9.05 with offered 9.30
                 // yields true, since 9.30 is above 9.19.
-                if (StringDecoder.GetString(1701361265).Equals(this.SelectedStationType.TypeKey) && currentVersionValue >= 9)
+                if (StringDecoder.GetString(1701361265).Equals(this.SelectedStationType.TypeKey) && currentVersionValue >= StationType.NA_MIN_VERSION)
                 {
-                    lowerVersion = 9;
-                    upperVersion = 9.19;
+                    lowerVersion = StationType.NA_MIN_VERSION;
+                    upperVersion = StationType.NA_CRYPT_START_VERSION;
                 }
 
                 if (currentVersionValue >= lowerVersion && currentVersionValue <= upperVersion)
                 {
-                    if (StringDecoder.GetString(1701361265).Equals(this.SelectedStationType.TypeKey) && actualVersionValue >= 9 && actualVersionValue <= 9.19)
+                    if (StringDecoder.GetString(1701361265).Equals(this.SelectedStationType.TypeKey) && actualVersionValue >= StationType.NA_MIN_VERSION && actualVersionValue <= StationType.NA_CRYPT_START_VERSION)
                     {
                         return false;
                     }
@@ -680,7 +680,7 @@ namespace Converters
                     // For a label-style offered version without the flag, the special type in the
                     // 9 band may always move. Other stations may move only while they are below
                     // the target.
-                    if (StringDecoder.GetString(1701361265).Equals(this.SelectedStationType.TypeKey) && currentVersionValue >= 9 && currentVersionValue <= 9.19)
+                    if (StringDecoder.GetString(1701361265).Equals(this.SelectedStationType.TypeKey) && currentVersionValue >= StationType.NA_MIN_VERSION && currentVersionValue <= StationType.NA_CRYPT_START_VERSION)
                     {
                         return true;
                     }
@@ -694,7 +694,7 @@ namespace Converters
 
                 // This special type may not go into the 9 band when it is already at or above the
                 // target but still below 9.
-                if (StringDecoder.GetString(1701361265).Equals(this.SelectedStationType.TypeKey) && actualVersionValue >= 9 && actualVersionValue <= 9.19 && currentVersionValue >= targetVersionValue && currentVersionValue < 9)
+                if (StringDecoder.GetString(1701361265).Equals(this.SelectedStationType.TypeKey) && actualVersionValue >= StationType.NA_MIN_VERSION && actualVersionValue <= StationType.NA_CRYPT_START_VERSION && currentVersionValue >= targetVersionValue && currentVersionValue < StationType.NA_MIN_VERSION)
                 {
                     return false;
                 }
