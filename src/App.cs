@@ -168,7 +168,7 @@ public sealed class AppSettings
             // Every language is assigned, not only the match, so at most one language ends up
             // flagged. The culture name is compared ignoring case. If nothing matches, every
             // language is cleared.
-            SupportLanguages[i].IsDisplaylanguage = cultureName.Equals(SupportLanguages[i].CultureName, StringComparison.OrdinalIgnoreCase);
+            SupportLanguages[i].IsDisplayLanguage = cultureName.Equals(SupportLanguages[i].CultureName, StringComparison.OrdinalIgnoreCase);
         }
     }
 
@@ -222,7 +222,7 @@ public sealed class StationListViewModel : NotifyPropertyChangedModelBase
     /// <summary>
     /// List display mode
     /// </summary>
-    public ListMode SationListMode { get; set; }
+    public ListMode StationListMode { get; set; }
 
     /// <summary>
     /// Binding data source to station list

@@ -16,11 +16,11 @@ public class NetworkScanner : ModeView
     // 処理中ダイアログ
     protected ProgressDialog ProgressDialog;
     // 機器検索の同期処理完了
-    private bool _dialogCompleted;
+    private bool _searchCompleted;
     // 中断
     protected bool IsAborted;
     // 検索処理終了
-    protected bool IsScanning;
+    protected bool IsScanFinished;
     // IPv6での検索中
     protected bool IsSecondPhase;
     // インデックス別の機器一覧
@@ -109,7 +109,7 @@ public class NetworkScanner : ModeView
     }
 
     // <param>からステータスに条件を反映させる処理
-    public virtual void ApplyStatus(StationViewModel.StatusType type, int index, string input, bool Input)
+    public virtual void ApplyStatus(StationViewModel.StatusType type, int index, string version, bool isNewVersion)
     {
         Logger.LogDebug("開始");
 
@@ -127,10 +127,10 @@ public class NetworkScanner : ModeView
 
             // The version is only assigned when the text has visible content; blank or whitespace
             // input leaves the stored version unchanged.
-            if (!string.IsNullOrWhiteSpace(input))
+            if (!string.IsNullOrWhiteSpace(version))
             {
-                Logger.LogDebug("受けったメッセージ: " + input);
-                GetResource().Stations[index].AssignFirmwareVersion(Input, input);
+                Logger.LogDebug("受けったメッセージ: " + version);
+                GetResource().Stations[index].AssignFirmwareVersion(isNewVersion, version);
             }
 
             return;
@@ -154,10 +154,10 @@ public class NetworkScanner : ModeView
         Logger.LogDebug("開始");
 
         // 検索スレッド
-        Thread upgradeThread = null;
-        Thread rollbackThread = null;
+        Thread ipv4SearchThread = null;
+        Thread ipv6SearchThread = null;
         // 検索処理を未終了の状態にする
-        IsScanning = false;
+        IsScanFinished = false;
 
         try
         {
@@ -175,11 +175,11 @@ public class NetworkScanner : ModeView
                 Logger.LogInfo("機器検索の同期処理を開始");
                 // Must be cleared before starting the worker; the wait loop below exits as soon as
                 // this flag is true.
-                _dialogCompleted = false;
+                _searchCompleted = false;
 
                 // すべてを検索処理の開始。
-                upgradeThread = new Thread(() => SearchEquipment(interfaceIpV4, interfaceIpV6, GetResource().SelectedNetworkAdapter.MacAddress));
-                upgradeThread.Start();
+                ipv4SearchThread = new Thread(() => SearchEquipment(interfaceIpV4, interfaceIpV6, GetResource().SelectedNetworkAdapter.MacAddress));
+                ipv4SearchThread.Start();
                 WaitForIpv4Search();
             }
 
@@ -187,12 +187,12 @@ public class NetworkScanner : ModeView
             if (!string.IsNullOrEmpty(interfaceIpV6) && !ProgressDialog.GetOperationState().IsCancelClicked && !IsAborted)
             {
                 Logger.LogInfo("機器検索の同期処理を開始");
-                _dialogCompleted = false;
+                _searchCompleted = false;
                 IsSecondPhase = true;
 
                 // すべてを検索処理の開始。
-                rollbackThread = new Thread(() => SearchEquipment(interfaceIpV4, interfaceIpV6, GetResource().SelectedNetworkAdapter.MacAddress));
-                rollbackThread.Start();
+                ipv6SearchThread = new Thread(() => SearchEquipment(interfaceIpV4, interfaceIpV6, GetResource().SelectedNetworkAdapter.MacAddress));
+                ipv6SearchThread.Start();
                 WaitForIpv6Search();
             }
 
@@ -241,14 +241,14 @@ public class NetworkScanner : ModeView
 
             // Both workers are aborted even if they already finished; Abort on a finished thread
             // has no effect.
-            upgradeThread?.Abort();
-            upgradeThread = null;
-            rollbackThread?.Abort();
-            rollbackThread = null;
+            ipv4SearchThread?.Abort();
+            ipv4SearchThread = null;
+            ipv6SearchThread?.Abort();
+            ipv6SearchThread = null;
 
             // Set before OnScanFinished so the override sees the scan as ended, whichever path got
             // here.
-            IsScanning = true;
+            IsScanFinished = true;
 
             Logger.LogDebug("終了");
 
@@ -262,7 +262,7 @@ public class NetworkScanner : ModeView
         Logger.LogInfo("IPv4の機器検索の完了を待ちます。");
         // Busy-waits in 1 ms steps with no timeout; it only ends once ReceiveSearchResponses or
         // SearchEquipment sets the flag in its finally block.
-        while (!_dialogCompleted)
+        while (!_searchCompleted)
         {
             Logger.LogDebug("IPv4の機器検索が完了するまで待ちます。");
             Thread.Sleep(1);
@@ -274,7 +274,7 @@ public class NetworkScanner : ModeView
     private void WaitForIpv6Search()
     {
         Logger.LogInfo("IPv6の機器検索の完了を待ちます。");
-        while (!_dialogCompleted)
+        while (!_searchCompleted)
         {
             Logger.LogDebug("IPv6の機器検索が完了するまで待ちます。");
             Thread.Sleep(1);
@@ -287,8 +287,8 @@ public class NetworkScanner : ModeView
     {
         Logger.LogDebug("開始");
 
-        Thread timerThread = null;
-        NetworkCommon NW = null;
+        Thread receiveThread = null;
+        NetworkCommon networkCommon = null;
 
         try
         {
@@ -301,28 +301,28 @@ public class NetworkScanner : ModeView
             MainDataList.TerminalSearchRecieve.Clear();
 
             NetworkCommon.TimeOut = false;
-            NW = new NetworkCommon();
+            networkCommon = new NetworkCommon();
             // SendUdpBroadcast
-            NetworkCommon.SendUdpBroadcast(NW.CreateTermSearchMsg(), interfaceIpV4, interfaceIpV6, NetworkAdapterContext.GetConfig().UdpPortNumber, NetworkAdapterContext.GetConfig().BroadcastReceiveTimeout, mac);
+            NetworkCommon.SendUdpBroadcast(networkCommon.CreateTermSearchMsg(), interfaceIpV4, interfaceIpV6, NetworkAdapterContext.GetConfig().UdpPortNumber, NetworkAdapterContext.GetConfig().BroadcastReceiveTimeout, mac);
             // ReceiveUDPBroadcastSearch
-            NW.ReceiveUDPBroadcastSearch(NetworkAdapterContext.GetConfig().UdpPortNumber, NetworkAdapterContext.GetConfig().BroadcastReceiveTimeout);
+            networkCommon.ReceiveUDPBroadcastSearch(NetworkAdapterContext.GetConfig().UdpPortNumber, NetworkAdapterContext.GetConfig().BroadcastReceiveTimeout);
 
             // 応答受信スレッドスタート
-            timerThread = new Thread(ReceiveSearchResponses) { IsBackground = true };
+            receiveThread = new Thread(ReceiveSearchResponses) { IsBackground = true };
             // A background thread, so it cannot keep the process alive if this worker is aborted.
-            timerThread.Start();
+            receiveThread.Start();
 
             // 応答受信スレッドが完了するまで待ち
-            while (!_dialogCompleted)
+            while (!_searchCompleted)
             {
                 Logger.LogDebug("ダイアログ同期処理が完了するまで待ちます。");
                 System.Threading.Thread.Sleep(1);
             }
             Logger.LogDebug("ダイアログ同期処理が完了しました。");
         }
-        catch (SocketException soketExcept)
+        catch (SocketException socketException)
         {
-            Logger.LogException(soketExcept);
+            Logger.LogException(socketException);
             // A socket failure cancels the whole process and shows the user a message; it is not
             // rethrown. The finally block sets the completion flag, in case the receive thread
             // was not started.
@@ -347,14 +347,14 @@ public class NetworkScanner : ModeView
         }
         finally
         {
-            NW?.CloseUDPBroadcastSearch();
-            NW = null;
+            networkCommon?.CloseUDPBroadcastSearch();
+            networkCommon = null;
             // Abort runs after the broadcast receiver is closed so that the response thread stops
             // reading from a closed socket.
-            timerThread?.Abort();
-            timerThread = null;
+            receiveThread?.Abort();
+            receiveThread = null;
             // Lets the waiting loop in StartScan end on every exit.
-            _dialogCompleted = true;
+            _searchCompleted = true;
 
             Logger.LogDebug("終了");
         }
@@ -399,7 +399,7 @@ public class NetworkScanner : ModeView
         finally
         {
             // Always set, even on exception, so that both waiting loops can exit.
-            _dialogCompleted = true;
+            _searchCompleted = true;
             Logger.LogDebug("終了");
         }
     }

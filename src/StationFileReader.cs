@@ -18,7 +18,7 @@ public sealed class StationFileReader
         // 読込み行Index
         int index;
         // 読み込んだカンマ区切り行
-        string[] commaDoubleParams;
+        string[] fields;
         // 読み込んだ機器一覧情報
         StationRecord stationListInfo;
 
@@ -71,16 +71,16 @@ public sealed class StationFileReader
                 index++;
 
                 // csv の　","で区切って読み込む
-                commaDoubleParams = allLines[i].Split(new string[] { "," }, StringSplitOptions.None);
+                fields = allLines[i].Split(new string[] { "," }, StringSplitOptions.None);
 
                 // 必要パラメータ数なし場合
-                if (9 > commaDoubleParams.Length)
+                if (9 > fields.Length)
                 {
                     Logger.LogWarning("機器一覧情報ファイルにSSCommon.STATION_LIST_FILE_HEADER_COMMA_COUNTが区切りの項目数を満たしていません filePath=" + stationFilePath + " index= " + index);
                     return false;
                 }
 
-                stationListInfo.StationData = GetStationModel(commaDoubleParams);
+                stationListInfo.StationData = GetStationModel(fields);
 
                 if (NetworkAdapterContext.GetConfig().StationTypes.FirstOrDefault(type => string.Compare(type.ValueInFile, stationListInfo.StationData.StationTypeValueInFile) == 0) == null)
                 {
@@ -92,7 +92,7 @@ public sealed class StationFileReader
 
                 // The sets are shared across rows, so numbers and addresses must be unique across
                 // the whole file.
-                if (!SetStationListModelCheckAndKetpStationListInfo(stationListInfo.StationData, stationFilePath, index, ref numberSet, ref ipAddressV4Set, ref ipAddressV6Set))
+                if (!CheckAndKeepStationListInfo(stationListInfo.StationData, stationFilePath, index, ref numberSet, ref ipAddressV4Set, ref ipAddressV6Set))
                 {
                     Logger.LogInfo("機器一覧情報ファイル入力エラーです。ファイルの情報エラーがあります。 : " + stationListInfo.StationData.StationTypeValueInFile + " --> ファイル行=" + index);
                     return false;
@@ -110,32 +110,32 @@ public sealed class StationFileReader
     }
 
     // 初めの必要パラメータ情報から、機器一覧情報の値設定処理
-    private static StationViewModel GetStationModel(string[] commaDoubleParams)
+    private static StationViewModel GetStationModel(string[] fields)
     {
         StationViewModel stationListData = new StationViewModel()
         {
             RowMode = StationViewModel.RowEditState.Normal,
-            Number = commaDoubleParams[0],
-            Name = commaDoubleParams[1],
-            Location = commaDoubleParams[2],
-            StationTypeValueInFile = commaDoubleParams[3],
-            IpVersion = commaDoubleParams[4],
-            IpAddressV4 = commaDoubleParams[5],
-            IpAddressV6 = commaDoubleParams[6],
-            UserId = commaDoubleParams[7],
-            Password = commaDoubleParams[8],
+            Number = fields[0],
+            Name = fields[1],
+            Location = fields[2],
+            StationTypeValueInFile = fields[3],
+            IpVersion = fields[4],
+            IpAddressV4 = fields[5],
+            IpAddressV6 = fields[6],
+            UserId = fields[7],
+            Password = fields[8],
         };
 
         // 10項目目があれば、ステーションタイプとして設定する
-        if (9 < commaDoubleParams.Length)
+        if (9 < fields.Length)
         {
-            stationListData.StationTypeValueInFile = commaDoubleParams[9];
+            stationListData.StationTypeValueInFile = fields[9];
         }
 
         return stationListData;
     }
     // 機器一覧情報を作業用データからデータテーブルのページに設定する必要の値チェック処理
-    private static bool SetStationListModelCheckAndKetpStationListInfo(StationViewModel stationListData, string stationFilePath, int stationLine, ref HashSet<string> numberSet, ref HashSet<string> ipAddressV4Set, ref HashSet<string> ipAddressV6Set)
+    private static bool CheckAndKeepStationListInfo(StationViewModel stationListData, string stationFilePath, int stationLine, ref HashSet<string> numberSet, ref HashSet<string> ipAddressV4Set, ref HashSet<string> ipAddressV6Set)
     {
         // 機器番号なし状態
         if (string.IsNullOrEmpty(stationListData.Number))
@@ -189,7 +189,7 @@ public sealed class StationFileReader
         }
 
         // ipバージョンが異常?
-        if (!stationListData.IpVersion.Equals(1.ToString()) && !stationListData.IpVersion.Equals(2.ToString()))
+        if (!stationListData.IpVersion.Equals("1") && !stationListData.IpVersion.Equals("2"))
         {
             Logger.LogWarning("機器ファイルにおいてIPバージョン入力が不正です。 filePath=" + stationFilePath + " 入力された行=" + stationLine);
             return false;

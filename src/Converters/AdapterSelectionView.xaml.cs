@@ -11,7 +11,7 @@ namespace Converters
         /// The panel is created once and shares this view's station list model. Each adapter change
         /// or confirm then asks it to refresh.
         /// </summary>
-        private StationSearchWindow configurationPanel = new StationSearchWindow(null);
+        private StationSearchWindow stationSearchWindow = new StationSearchWindow(null);
 
         public AdapterSelectionView()
         {
@@ -23,8 +23,8 @@ namespace Converters
                 NetworkAdapters = NetworkAdapterContext.NetworkAdapters,
                 SelectedNetworkAdapter = NetworkAdapterContext.NetworkAdapters.FirstOrDefault(networkAdapter => networkAdapter.IsSelected)
             });
-            this.configurationPanel.SetResource(this.GetResource());
-            this.contentHost.Content = configurationPanel;
+            this.stationSearchWindow.SetResource(this.GetResource());
+            this.contentHost.Content = stationSearchWindow;
 
             this.DataContext = this.GetResource();
             this.Loaded += OnLoaded;
@@ -44,7 +44,7 @@ namespace Converters
                 var selectedNetworkAdapter = (NetworkAdapter)adapterComboBox.SelectedItem;
                 this.friendlyNameText.Text = selectedNetworkAdapter.Ipv4Address();
                 this.descriptionText.Text = selectedNetworkAdapter.Subnet();
-                this.configurationPanel.StartStationSearch();
+                this.stationSearchWindow.StartStationSearch();
             }
             catch (Exception ex)
             {
@@ -70,7 +70,7 @@ namespace Converters
                 if (this.IsLoaded)
                 {
                     Logger.LogDebug(StringDecoder.GetString(1701362464));
-                    this.configurationPanel.StartStationSearch();
+                    this.stationSearchWindow.StartStationSearch();
                     var selectedNetworkAdapter = (NetworkAdapter)adapterComboBox.SelectedItem;
                     // The chosen adapter is pushed to the shared configuration before the address
                     // labels are updated.
@@ -98,7 +98,7 @@ namespace Converters
             Logger.LogDebug(StringDecoder.GetString(1701355623));
             try
             {
-                configurationPanel.StartStationSearch();
+                stationSearchWindow.StartStationSearch();
             }
             catch (Exception ex)
             {

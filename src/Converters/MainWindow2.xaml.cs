@@ -17,7 +17,7 @@ namespace Converters
         /// invokes it with false when the adapter selection changes. May be null, so callers use ?.
         /// or pass it on as is.
         /// </summary>
-        private Action<bool> CommandAccessCheck;
+        private Action<bool> completionCallback;
 
         private StationUpgradeWindow upgradeView;
 
@@ -58,12 +58,12 @@ namespace Converters
 
         public Action<bool> GetCompletionCallback()
         {
-            return CommandAccessCheck;
+            return completionCallback;
         }
 
         public void SetCompletionCallback(Action<bool> action)
         {
-            CommandAccessCheck = action;
+            completionCallback = action;
         }
 
         /// <summary>
@@ -266,16 +266,16 @@ namespace Converters
                     return;
                 }
 
-                Microsoft.Win32.OpenFileDialog read = new Microsoft.Win32.OpenFileDialog()
+                Microsoft.Win32.OpenFileDialog openFileDialog = new Microsoft.Win32.OpenFileDialog()
                 {
                     Title = LocalizationResources.GetDisplayText(StringDecoder.GetString(1701361672)),
                     FilterIndex = 1,
                     Filter = "txt files(*.txt)|*.txt|All Files(*.*)|*.*"
                 };
 
-                if (read.ShowDialog() == true)
+                if (openFileDialog.ShowDialog() == true)
                 {
-                    Logger.LogInfo("FileName=" + read.FileName);
+                    Logger.LogInfo("FileName=" + openFileDialog.FileName);
 
                     // The list is cleared before reading, so a failed read leaves it empty rather
                     // than keeping the old stations.
@@ -283,9 +283,9 @@ namespace Converters
 
                     ObservableCollection<StationViewModel> data;
 
-                    if (StationFileReader.ReadStationFile(read.FileName, out data) == false)
+                    if (StationFileReader.ReadStationFile(openFileDialog.FileName, out data) == false)
                     {
-                        Logger.LogWarning("FAILED" + read.FileName);
+                        Logger.LogWarning("FAILED" + openFileDialog.FileName);
 
                         new MessageDialog(MessageDialog.MessageDialogKind.Error,
                                           LocalizationResources.GetMessage(StringDecoder.GetString(1701361911)), true)
@@ -298,7 +298,7 @@ namespace Converters
 
                     GetResource().AddStation();
 
-                    Logger.LogInfo("Opened:" + read.FileName);
+                    Logger.LogInfo("Opened:" + openFileDialog.FileName);
                 }
 
             }
@@ -318,7 +318,7 @@ namespace Converters
             }
         }
 
-        private void OnLoad(object seneder, RoutedEventArgs e)
+        private void OnLoad(object sender, RoutedEventArgs e)
         {
             Logger.LogDebug(StringDecoder.GetString(1701355623));
 

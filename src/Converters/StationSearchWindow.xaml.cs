@@ -67,7 +67,7 @@ namespace Converters
             // blocks on a dialog until the scan thread finishes.
             Logger.LogDebug(StringDecoder.GetString(1701355623));
 
-            System.Threading.Thread tr = null;
+            System.Threading.Thread scanThread = null;
 
             try
             {
@@ -86,12 +86,12 @@ namespace Converters
                     GetResource().Stations.Clear();
 
                     //show Initializing dialog
-                    ProgressDialogModel ii = new ProgressDialogModel
+                    ProgressDialogModel progressModel = new ProgressDialogModel
                     {
                         ProcessingMessage = LocalizationResources.GetMessage(StringDecoder.GetString(1701362283)),
                         IsShowProgressBar = false
                     };
-                    this.ProgressDialog = new ProgressDialog(ii)
+                    this.ProgressDialog = new ProgressDialog(progressModel)
                     {
                         Owner = Window.GetWindow(this) //msg先
                     };
@@ -103,11 +103,11 @@ namespace Converters
 
                     // The cancel flag is reset before the scan thread starts, so the scan does not
                     // see an earlier cancel.
-                    tr = new System.Threading.Thread(StartScan)
+                    scanThread = new System.Threading.Thread(StartScan)
                     {
                         IsBackground = true
                     };
-                    tr.Start();
+                    scanThread.Start();
 
                     this.ProgressDialog.ShowDialog();
                 }
@@ -127,11 +127,11 @@ namespace Converters
                 }
 
                 //指定したスレッドを強制終了
-                if (tr != null)
+                if (scanThread != null)
                 {
                     // Has no effect if the scan thread has already ended.
-                    tr.Abort();
-                    tr = null;
+                    scanThread.Abort();
+                    scanThread = null;
                 }
 
                 Logger.LogDebug(StringDecoder.GetString(1701356213));

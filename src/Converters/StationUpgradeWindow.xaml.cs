@@ -100,11 +100,11 @@ namespace Converters
                         return;
                     }
                     Logger.LogDebug(StringDecoder.GetString(1701348675));
-					var newStation = GetResource().Stations[index];
-                    newStation.IsStationTypeError = false;
-                    newStation.IsIpAddressError = false;
-                    newStation.IsUserIdError = false;
-                    newStation.IsPasswordError = false;
+					var station = GetResource().Stations[index];
+                    station.IsStationTypeError = false;
+                    station.IsIpAddressError = false;
+                    station.IsUserIdError = false;
+                    station.IsPasswordError = false;
                 }
 
                 this.GetCompletionCallback()?.Invoke(this.IsSelectionAvailable());
@@ -374,7 +374,6 @@ namespace Converters
 			Logger.LogDebug(StringDecoder.GetString(1701355623));
 			try
 			{
-				var generator = this.stationGrid.ItemContainerGenerator;
 				var collection = this.stationGrid.Items;
 				var result = true;
 				for (int i = 0; i < collection.Count; i++)
@@ -534,7 +533,6 @@ namespace Converters
 				// foundIpAddresses is reused here as a scratch set, so anything OnStationFound put
 				// in it is lost. RunUpgrade clears it again before scanning.
 				this.foundIpAddresses.Clear();
-                var generator = this.stationGrid.ItemContainerGenerator;
                 var collection = this.stationGrid.Items;
                 var result = false;
                 for (int i = 0; i < collection.Count; i++)
@@ -769,7 +767,7 @@ namespace Converters
 		/// Once checkResult is false it stays false, because later Available stations only set it
 		/// when it has no value yet.
 		/// </summary>
-		private void UpdateSelectionResult(FirmwareUpgradeTool.Model.StationType selectedStationType, bool isStationOldIsSelected, ref StationViewModel thisStation, ref System.Nullable<bool> checkResult)
+		private void UpdateSelectionResult(FirmwareUpgradeTool.Model.StationType selectedStationType, bool wasSelected, ref StationViewModel thisStation, ref System.Nullable<bool> checkResult)
         {
             Logger.LogDebug(StringDecoder.GetString(1701355623));
             if (!thisStation.IsSelected)
@@ -777,7 +775,7 @@ namespace Converters
                 Logger.LogDebug(StringDecoder.GetString(1701348344) + thisStation.Number);
                 // Error marks are cleared only for a station that was selected before this change
                 // and is not selected now.
-                this.ClearStationErrors(isStationOldIsSelected, ref thisStation);
+                this.ClearStationErrors(wasSelected, ref thisStation);
             }
             else
             {
@@ -820,7 +818,7 @@ namespace Converters
                         // If any selected station has IpVersion "1", IsFirstPhaseEnabled stays
                         // true for the scan; otherwise it is false. The finally block resets it to
                         // true.
-                        if (station.IpVersion.Equals(1.ToString()))
+                        if (station.IpVersion.Equals("1"))
                         {
 							this.IsFirstPhaseEnabled = true;
                             Logger.LogDebug(StringDecoder.GetString(1701348019));
@@ -829,9 +827,9 @@ namespace Converters
                     }
 				}
 				this.StartScan();
-				// Busy-waits in 1 ms steps until the scan reports it has started or has been
+				// Busy-waits in 1 ms steps until the scan reports it has finished or has been
 				// aborted. Stations are only checked after that point.
-				while (!this.IsScanning && !this.IsAborted)
+				while (!this.IsScanFinished && !this.IsAborted)
 				{
 					Logger.LogDebug(StringDecoder.GetString(1701347989));
 					System.Threading.Thread.Sleep(1);
@@ -976,15 +974,15 @@ namespace Converters
 			// The cancel flag is cleared before the TCP exchange, so an earlier OnUpgradeFailed
 			// does not stop this sign-in.
 			SupportTool.Commons.SSCommon.IsProcessCancel = false;	
-			var resultBytes = new string[0];
+			var reply = new string[0];
 			// Success needs both a true return and at least two response fields. The second field,
 			// with one substring removed, must equal the expected reply; anything else counts as
 			// an authentication failure.
-			if (networkCommon.IsSendRecieveTcpMsg(thisStation.IpAddress, sendData, SupportTool.Transmissions.TransConst.MessageType.STATION_WARNING_CMD, ref resultBytes, thisStation.TransMode, 1) &&
-				resultBytes.Length > 1)
+			if (networkCommon.IsSendRecieveTcpMsg(thisStation.IpAddress, sendData, SupportTool.Transmissions.TransConst.MessageType.STATION_WARNING_CMD, ref reply, thisStation.TransMode, 1) &&
+				reply.Length > 1)
 			{						
 				Logger.LogDebug(StringDecoder.GetString(1701350881));
-				var response = resultBytes[1].Replace(StringDecoder.GetString(1701355631), string.Empty);
+				var response = reply[1].Replace(StringDecoder.GetString(1701355631), string.Empty);
 				if (!(StringDecoder.GetString(1701350858)).Equals(response))
 				{
 					Logger.LogWarning(StringDecoder.GetString(1701350851) + stationNo);
@@ -1022,11 +1020,11 @@ namespace Converters
                     thisStation.FirmwareVersion = StringDecoder.GetString(1701361273);
                     return true;
                 }
-				foreach (var downloadStation in StationsByIndex.Values)
+				foreach (var foundStation in StationsByIndex.Values)
                 {
-                    Logger.LogDebug(StringDecoder.GetString(1701356207) + downloadStation.Number);
+                    Logger.LogDebug(StringDecoder.GetString(1701356207) + foundStation.Number);
                     if (!thisStation.IsSelected ||
-                        !downloadStation.IpAddress.Equals(thisStation.IpAddress))
+                        !foundStation.IpAddress.Equals(thisStation.IpAddress))
                     {
                         Logger.LogDebug(StringDecoder.GetString(1701350510));
                         continue;
@@ -1036,17 +1034,17 @@ namespace Converters
                         Logger.LogDebug(StringDecoder.GetString(1701350483));
                         // SelectedStationType is read here without a null check.
                         // ValidateStationType ensures it is set only when the type is editable.
-                        if (!downloadStation.StationTypeName.Equals(thisStation.SelectedStationType.TypeKey) &&
-                            !downloadStation.StationTypeName.Equals(thisStation.StationTypeName))
+                        if (!foundStation.StationTypeName.Equals(thisStation.SelectedStationType.TypeKey) &&
+                            !foundStation.StationTypeName.Equals(thisStation.StationTypeName))
                         {
                             Logger.LogDebug(StringDecoder.GetString(1701350583));
                             return false;
                         }
-                        thisStation.Number = downloadStation.Number;
-                        thisStation.Name = downloadStation.Name;
-                        thisStation.Location = downloadStation.Location;
-                        thisStation.MacAddress = downloadStation.MacAddress;
-                        thisStation.FirmwareVersion = downloadStation.FirmwareVersion;
+                        thisStation.Number = foundStation.Number;
+                        thisStation.Name = foundStation.Name;
+                        thisStation.Location = foundStation.Location;
+                        thisStation.MacAddress = foundStation.MacAddress;
+                        thisStation.FirmwareVersion = foundStation.FirmwareVersion;
                         result = true;
                         break;
                     }
@@ -1076,7 +1074,7 @@ namespace Converters
         /// chars), nothing selected gives room 15 - 7 + 0 = 8, so a 5-char paste "1.100" is used
         /// whole and the caret ends at start + 5.
         /// </summary>
-        private void PasteText(System.Windows.Controls.TextBox thisTextBox, string pastText, System.Func<string, bool> check)
+        private void PasteText(System.Windows.Controls.TextBox thisTextBox, string pasteText, System.Func<string, bool> check)
         {
             Logger.LogDebug(StringDecoder.GetString(1701355623));
             try
@@ -1085,14 +1083,14 @@ namespace Converters
                 var selectLength = thisTextBox.SelectedText.Length;
                 var textMaxLength = thisTextBox.MaxLength > 0 ? thisTextBox.MaxLength : int.MaxValue;
                 var maxLength = textMaxLength - thisTextBox.Text.Length + selectLength;
-                if (pastText.Length < maxLength)
+                if (pasteText.Length < maxLength)
                 {
-                    Logger.LogDebug(StringDecoder.GetString(1701350637) + pastText.Length + StringDecoder.GetString(1701351213) + maxLength);
-                    maxLength = pastText.Length;
+                    Logger.LogDebug(StringDecoder.GetString(1701350637) + pasteText.Length + StringDecoder.GetString(1701351213) + maxLength);
+                    maxLength = pasteText.Length;
                 }
                 // The check is applied to the whole resulting text, not only to the pasted part.
                 // For the numeric field, the combined text must still parse as an int.
-                var newText = thisTextBox.Text.Substring(0, beforeLength) + pastText.Substring(0, maxLength) +
+                var newText = thisTextBox.Text.Substring(0, beforeLength) + pasteText.Substring(0, maxLength) +
                                     thisTextBox.Text.Substring(thisTextBox.SelectionStart + selectLength);
                 if (check != null && (!check(newText)))
                 {
@@ -1117,10 +1115,10 @@ namespace Converters
             }
         }
 		
-        private void ClearStationErrors(bool isStationOldIsSelected, ref StationViewModel thisStation)
+        private void ClearStationErrors(bool wasSelected, ref StationViewModel thisStation)
         {
             Logger.LogDebug(StringDecoder.GetString(1701355623));
-            if (isStationOldIsSelected)
+            if (wasSelected)
             {
                 Logger.LogDebug(StringDecoder.GetString(1701351269));
                 thisStation.IsStationTypeError = false;
