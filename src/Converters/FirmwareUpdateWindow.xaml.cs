@@ -26,7 +26,7 @@ namespace Converters
         /// Keyed by StationType.TypeKey and read with the indexer, so every station's selected type
         /// key must have an entry.
         /// </summary>
-        private Dictionary<string, FirmwareLoader> targetStationType;
+        private Dictionary<string, FirmwareLoader> firmwareLoaders;
         /// <summary>
         /// One entry per finished station, keyed by IP address, whatever the outcome. StartProcess
         /// waits until the count equals the station count. Add throws if two stations share an IP
@@ -47,20 +47,20 @@ namespace Converters
 
         #region Construct
 
-        public FirmwareUpdateWindow(StationListViewModel resource, Dictionary<string, FirmwareLoader> targetStationType)
+        public FirmwareUpdateWindow(StationListViewModel resource, Dictionary<string, FirmwareLoader> firmwareLoaders)
         {
             Logger.LogDebug(StringDecoder.GetString(1701355623));
 
             InitializeComponent();
 
-            this.targetStationType = targetStationType;
+            this.firmwareLoaders = firmwareLoaders;
             SetResource(resource);
 
             this.control = new StationSearchWindow(GetResource());
-            this.control.textColumn11.Visibility = Visibility.Visible;
-            this.control.textColumn8.Visibility = Visibility.Collapsed;
-            this.control.textColumn9.Visibility = Visibility.Visible;
-            this.control.textColumn10.Visibility = Visibility.Visible;
+            this.control.statusColumn.Visibility = Visibility.Visible;
+            this.control.firmwareVersionColumn.Visibility = Visibility.Collapsed;
+            this.control.currentFirmwareVersionColumn.Visibility = Visibility.Visible;
+            this.control.newFirmwareVersionColumn.Visibility = Visibility.Visible;
             this.contentHost.Content = this.control;
             // Runs once the window is loaded, so the dialogs can take the hosting window as their
             // owner.
@@ -106,12 +106,12 @@ namespace Converters
             Logger.LogDebug(StringDecoder.GetString(1701355623));
 
             isFailed = false;
-            Thread tr = null;
+            Thread processThread = null;
 
             try
             {
                 LocalizationResources.LocalizeVisualTree(this);
-                ProgressDialogModel ini = new ProgressDialogModel
+                ProgressDialogModel progressModel = new ProgressDialogModel
                 {
                     IsShowProgressBar = true,
                     IsShowCanceling = true,
@@ -121,16 +121,16 @@ namespace Converters
                     ProcessingMessage = LocalizationResources.GetMessage(StringDecoder.GetString(1701351137)),
                     CancelingMessage = LocalizationResources.GetMessage(StringDecoder.GetString(1701351111))
                 };
-                this.processingDialog = new ProgressDialog(ini)
+                this.processingDialog = new ProgressDialog(progressModel)
                 {
                     Owner = Window.GetWindow(this) //msg先
                 };
                 // Background thread, so it does not keep the process alive on exit.
-                tr = new Thread(StartProcess)
+                processThread = new Thread(StartProcess)
                 {
                     IsBackground = true
                 };
-                tr.Start();
+                processThread.Start();
 
                 this.processingDialog.ShowDialog();
 
@@ -186,17 +186,17 @@ namespace Converters
                 }
 
                 //指定したスレッドを強制終了
-                if (tr != null)
+                if (processThread != null)
                 {
                     // Has no effect on a thread that already ended; a running StartProcess gets a
                     // ThreadAbortException, which it catches.
-                    tr.Abort();
-                    tr = null;
+                    processThread.Abort();
+                    processThread = null;
                 }
 
                 //変数のクリア
-                this.targetStationType?.Clear();
-                this.targetStationType = null;
+                this.firmwareLoaders?.Clear();
+                this.firmwareLoaders = null;
                 this.parallelStatusList?.Clear();
                 this.parallelStatusList = null;
                 Logger.LogDebug(StringDecoder.GetString(1701356213));
@@ -229,7 +229,7 @@ namespace Converters
                 CountSend(0);
 
                 // Floor of 2. The loop below waits while more than procCount - 2 items are in
-                // flight, so at most procCount - 1 run at once. Example: ParallelCount 4 allows 3;
+                // flight, so at most procCount - 1 run at once. Example: FirmwareUpgradeMaxThreads 4 allows 3;
                 // the floor of 2 allows 1.
                 procCount = NetworkAdapterContext.GetConfig().FirmwareUpgradeMaxThreads;
                 if (procCount < 2)
@@ -237,8 +237,8 @@ namespace Converters
                     procCount = 2;
                 }
 
-                // These use the raw ParallelCount, not the clamped procCount. Example:
-                // ParallelCount 4 sets the worker maximum to 8.
+                // These use the raw FirmwareUpgradeMaxThreads, not the clamped procCount. Example:
+                // FirmwareUpgradeMaxThreads 4 sets the worker maximum to 8.
                 if (minWorkerThreads > NetworkAdapterContext.GetConfig().FirmwareUpgradeMaxThreads)
                 {
                     ThreadPool.SetMinThreads(NetworkAdapterContext.GetConfig().FirmwareUpgradeMaxThreads, minWorkerCompletionPortThreads);
@@ -308,10 +308,10 @@ namespace Converters
         /// 一定間隔で強制終了チェックを行う事で
         /// 強制終了後でも不要な通信が走らないようにしています。
         /// </summary>
-        /// <param name="IpAddress">IPアドレス</param>
+        /// <param name="ipAddress">IPアドレス</param>
         /// <param name="dispIndex">表示No</param>
         /// <returns></returns>
-        private Boolean CheckProcessCanceled(string IpAddress, int dispIndex)
+        private Boolean CheckProcessCanceled(string ipAddress, int dispIndex)
         {
             // On cancel, records the station as failed and counts it as processed, so the wait
             // loop in StartProcess can still finish. Checked between stages to avoid further
@@ -326,7 +326,7 @@ namespace Converters
                 isFailed = true;
                 lock (lockObjStatus)
                 {
-                    this.parallelStatusList.Add(IpAddress, false);
+                    this.parallelStatusList.Add(ipAddress, false);
                     this.control.ApplyStatus(StationViewModel.StatusType.Abort, dispIndex, StringDecoder.GetString(1701361273), true);
                     this.processingDialog.GetOperationState().ProcessedCount += 1;
                 }
@@ -386,7 +386,7 @@ namespace Converters
                     return;
                 }
 
-                loader = targetStationType[entry.GetInfo().SelectedStationType.TypeKey];
+                loader = firmwareLoaders[entry.GetInfo().SelectedStationType.TypeKey];
 
                 // First try unpacks the uploaded file. On failure, CertificateUnlockAndFirstLogin
                 // uploads the station type's own file and tries again.
@@ -436,7 +436,7 @@ namespace Converters
 
                 //メモリエラー時にメッセージを表示させる。
                 this.Dispatcher.Invoke(
-                    (Action)ShowOutOfMemoryMessage
+                    ShowOutOfMemoryMessage
                 );
                 Logger.LogWarning("An OutOfMemoryException has occurred :( ");
                 // Kill ends the process at once; the finally blocks below do not run.
@@ -485,7 +485,7 @@ namespace Converters
             Logger.LogDebug(StringDecoder.GetString(1701355623));
 
             var station = entry.GetInfo();
-            FirmwareLoader loader = targetStationType[station.SelectedStationType.TypeKey];
+            FirmwareLoader loader = firmwareLoaders[station.SelectedStationType.TypeKey];
 
             if (!entry.IsCompatible(loader.GetImage().FirmwareVersion) || entry.IsMarked())
             {
@@ -493,10 +493,10 @@ namespace Converters
                 return false;
             }
 
-            StationType st = GetResource().FindStationType(station.StationTypeName);
+            StationType stationType = GetResource().FindStationType(station.StationTypeName);
             // Uploads the file configured for the station type, not the package built by the
             // loader.
-            if (!UpdateFirmwareFile(entry, File.ReadAllBytes(st.FirmwareFileName)))
+            if (!UpdateFirmwareFile(entry, File.ReadAllBytes(stationType.FirmwareFileName)))
             {
                 Logger.LogDebug(StringDecoder.GetString(1701349475) + station.Number + StringDecoder.GetString(1701349401) + station.FirmwareVersion + StringDecoder.GetString(1701356287) + entry.Index);
                 return false;
@@ -524,7 +524,7 @@ namespace Converters
             Logger.LogDebug(StringDecoder.GetString(1701355623));
 
             var station = entry.GetInfo();
-            FirmwareLoader loader = targetStationType[station.SelectedStationType.TypeKey];
+            FirmwareLoader loader = firmwareLoaders[station.SelectedStationType.TypeKey];
 
             if (!station.CanUpgradeTo(loader.GetImage().FirmwareVersion, loader.GetImage().IsPackaged()))
             {
@@ -584,22 +584,22 @@ namespace Converters
 
             try
             {
-                StationType st = this.GetResource().FindStationType(station.StationTypeName);
+                StationType stationType = this.GetResource().FindStationType(station.StationTypeName);
 
-                if (!SupportTool.Commons.MethodCommon.FirmwareUnzip(station.SelectedStationType.TypeKey, GetFirmwareFileName(st), StringDecoder.GetString(1701350858), station.IpAddress, station.UserId, station.Password, station.TransMode))
+                if (!SupportTool.Commons.MethodCommon.FirmwareUnzip(station.SelectedStationType.TypeKey, GetFirmwareFileName(stationType), StringDecoder.GetString(1701350858), station.IpAddress, station.UserId, station.Password, station.TransMode))
                 {
-                    Logger.LogWarning(StringDecoder.GetString(1701350036) + st.FirmwareFileName + StringDecoder.GetString(1701350123) + station.Number);
+                    Logger.LogWarning(StringDecoder.GetString(1701350036) + stationType.FirmwareFileName + StringDecoder.GetString(1701350123) + station.Number);
 
                     // Same call with a different command argument. Its result is ignored, and
                     // false is returned either way.
-                    SupportTool.Commons.MethodCommon.FirmwareUnzip(station.SelectedStationType.TypeKey, GetFirmwareFileName(st), StringDecoder.GetString(1701350098), station.IpAddress, station.UserId, station.Password, station.TransMode);
+                    SupportTool.Commons.MethodCommon.FirmwareUnzip(station.SelectedStationType.TypeKey, GetFirmwareFileName(stationType), StringDecoder.GetString(1701350098), station.IpAddress, station.UserId, station.Password, station.TransMode);
 
                     return false;
                 }
 
                 if (!SupportTool.Commons.MethodCommon.FirmwareUnzipConfirm(station.SelectedStationType.TypeKey, station.IpAddress, station.UserId, station.Password, station.TransMode))
                 {
-                    Logger.LogWarning(StringDecoder.GetString(1701350091) + st.FirmwareFileName + StringDecoder.GetString(1701350123) + station.Number);
+                    Logger.LogWarning(StringDecoder.GetString(1701350091) + stationType.FirmwareFileName + StringDecoder.GetString(1701350123) + station.Number);
 
                     SupportTool.Commons.MethodCommon.FirmwareUnzipConfirmCancel(station.SelectedStationType.TypeKey, station.IpAddress, station.UserId, station.Password, station.TransMode);
 
@@ -609,14 +609,14 @@ namespace Converters
                 // This step sends no follow-up command on failure.
                 if (!SupportTool.Commons.MethodCommon.FirmwareUpdate(station.SelectedStationType.TypeKey, station.IpAddress, station.UserId, station.Password, station.TransMode))
                 {
-                    Logger.LogWarning(StringDecoder.GetString(1701352719) + st.FirmwareFileName + StringDecoder.GetString(1701350123) + station.Number);
+                    Logger.LogWarning(StringDecoder.GetString(1701352719) + stationType.FirmwareFileName + StringDecoder.GetString(1701350123) + station.Number);
 
                     return false;
                 }
 
                 if (!SupportTool.Commons.MethodCommon.FirmwareUpdateConfirm(station.SelectedStationType.TypeKey, station.IpAddress, station.UserId, station.Password, station.TransMode))
                 {
-                    Logger.LogWarning(StringDecoder.GetString(1701352799) + st.FirmwareFileName + StringDecoder.GetString(1701350123) + station.Number);
+                    Logger.LogWarning(StringDecoder.GetString(1701352799) + stationType.FirmwareFileName + StringDecoder.GetString(1701350123) + station.Number);
 
                     SupportTool.Commons.MethodCommon.FirmwareUpdateConfirmCancel(station.SelectedStationType.TypeKey, station.IpAddress, station.UserId, station.Password, station.TransMode);
 
@@ -652,7 +652,7 @@ namespace Converters
             // its own station just before use.
             NetworkCommon.IpVersion = station.IpAddress;
 
-            String[] ev = null;
+            String[] reply = null;
             byte[] encryptmsg = entry.GetNetworkCommon().CreateFtpGetMsg(station.Number,
                                                                          station.UserId,
                                                                          station.Password);
@@ -660,7 +660,7 @@ namespace Converters
             string password = station.Password;
 
             // For these three type keys, the station's reply supplies the upload credentials in
-            // ev[1] and ev[2] as Base64. The reply must therefore hold at least three fields.
+            // reply[1] and reply[2] as Base64. The reply must therefore hold at least three fields.
             if (StringDecoder.GetString(1701349550).Equals(station.SelectedStationType.TypeKey) ||
                 StringDecoder.GetString(1701349538).Equals(station.SelectedStationType.TypeKey) ||
                 StringDecoder.GetString(1701349526).Equals(station.SelectedStationType.TypeKey))
@@ -670,15 +670,15 @@ namespace Converters
                                                    encryptmsg,
                                                    MessageType.FTP_GET_CMD,
                                                    StringDecoder.GetString(1701349514),
-                                                   ref ev,
+                                                   ref reply,
                                                    station.TransMode))
                 {
                     Logger.LogDebug(StringDecoder.GetString(1701349629) + station.Number + StringDecoder.GetString(1701356287) + entry.Index);
                     return false;
                 }
 
-                userId = SS.Base64Decode(ev[1]);
-                password = SS.Base64Decode(ev[2]);
+                userId = SS.Base64Decode(reply[1]);
+                password = SS.Base64Decode(reply[2]);
             }
 
             // The encrypted message is passed to the upload as well, for every station type.
@@ -698,13 +698,13 @@ namespace Converters
         /// <summary>
         /// Get file name during firmware update
         /// </summary>
-        /// <param name="st"></param>
+        /// <param name="stationType"></param>
         /// <returns></returns>
-        private string GetFirmwareFileName(StationType st)
+        private string GetFirmwareFileName(StationType stationType)
         {
             Logger.LogDebug(StringDecoder.GetString(1701355623));
             // Drops the directory. Example: "C:\fw\a.bin" gives "a.bin".
-            var fileName = System.IO.Path.GetFileName(st.FirmwareFileName);
+            var fileName = System.IO.Path.GetFileName(stationType.FirmwareFileName);
             Logger.LogDebug(StringDecoder.GetString(1701356213));
             return fileName;
         }

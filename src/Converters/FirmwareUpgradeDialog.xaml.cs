@@ -4,53 +4,43 @@ namespace Converters
 	using System.Collections.Generic;
 	using System.Collections.ObjectModel;
 	using System.Diagnostics;
-	using System.Diagnostics.CodeAnalysis;
 	using System.Linq;
-	using System.Reflection.Emit;
-	using System.Text;
 	using System.Threading;
 	using System.Windows;
-	using System.Windows.Automation;
-	using System.Windows.Controls;
-	using System.Windows.Controls.Primitives;
-	using System.Windows.Interop;
-	using System.Windows.Media.Animation;
-	using System.Windows.Resources;
-	using System.Xml.Schema;
 	using FirmwareUpgradeTool.Model;
 
 	public sealed partial class FirmwareUpgradeDialog : DialogWindowBase
 	{
 		/// <summary>
-		/// Despite its name, this flag holds the upgrade result. It is true only when every target
-		/// loaded, verified and matched without a cancel.
+		/// The upgrade result. It is true only when every target loaded, verified and matched
+		/// without a cancel.
 		/// </summary>
-		private bool _bClosed;
+		private bool _isUpgrading;
 
 		private ProgressDialog ixDataSendMultiDialog;
 
 		// ファームウェアアップグレード処理クラスのリスト
-		private Dictionary<string, FirmwareLoader> _dicUpgradeObj;
+		private Dictionary<string, FirmwareLoader> _firmwareLoaders;
 
 		/// <summary>
 		/// ファームウェア更新対象の共有情報を受け取るフィールド
 		/// </summary>
 		private ObservableCollection<StationType> _FirmwareUpgradeTargetList;
 
-		private StationListViewModel _parentwin;
+		private StationListViewModel _stationList;
 
-		public FirmwareUpgradeDialog(ObservableCollection<StationType> firmwareUpgradeTargetList, StationListViewModel parent, out Dictionary<string, FirmwareLoader> firmwareUpgradeObjList)
+		public FirmwareUpgradeDialog(ObservableCollection<StationType> firmwareUpgradeTargetList, StationListViewModel stationList, out Dictionary<string, FirmwareLoader> firmwareLoaders)
 		{
 			Logger.LogDebug(StringDecoder.GetString(1701355623));
 			InitializeComponent();
 
 			// The caller gets the same dictionary that this dialog fills. Loaders added during an
 			// upgrade stay visible to the caller after the dialog closes.
-			firmwareUpgradeObjList = new Dictionary<string, FirmwareLoader>();
+			firmwareLoaders = new Dictionary<string, FirmwareLoader>();
 
-			SetDicUpgradeObj(firmwareUpgradeObjList);
+			SetFirmwareLoaders(firmwareLoaders);
 
-			_parentwin = parent;
+			_stationList = stationList;
 
 			SetUpgrading(false);
 
@@ -80,7 +70,7 @@ namespace Converters
 			// Relative firmware file names are read from the current folder, which the button opens.
 			// It is shown once loaded, after the localization that would blank it.
 			Loaded += (s, e) => FilePathText.Text = Environment.CurrentDirectory;
-			OpenFileButton.Click += BackToMainFromHyperlink_Click;
+			OpenFileButton.Click += OpenFileButton_Click;
 			UpgradeButton.Click += UpdateFirmware_Click;
 			CloseButton.Click += Cancel_Click;
 			Logger.LogDebug(StringDecoder.GetString(1701356213));
@@ -88,22 +78,22 @@ namespace Converters
 
 		public bool GetUpgrading()
 		{
-			return _bClosed;
+			return _isUpgrading;
 		}
 
-		public void SetUpgrading(bool bClosed)
+		public void SetUpgrading(bool upgrading)
 		{
-			_bClosed = bClosed;
+			_isUpgrading = upgrading;
 		}
 
-		private Dictionary<string, FirmwareLoader> GetDicUpgradeObj()
+		private Dictionary<string, FirmwareLoader> GetFirmwareLoaders()
 		{
-			return _dicUpgradeObj;
+			return _firmwareLoaders;
 		}
 
-		private void SetDicUpgradeObj(Dictionary<string, FirmwareLoader> value)
+		private void SetFirmwareLoaders(Dictionary<string, FirmwareLoader> value)
 		{
-			_dicUpgradeObj = value;
+			_firmwareLoaders = value;
 		}
 
 		private ObservableCollection<StationType> GetFirmwareUpgradeTargetList()
@@ -133,17 +123,16 @@ namespace Converters
 				// start another upgrade while one is in progress. It is attached again in finally.
 				UpgradeButton.Click -= UpdateFirmware_Click;
 
-				var validateFirmwareFileObs = new Func<StationType, bool>(x => IsValidTypeKey(x));
 				// This pass runs only the type-key check over all targets. If any target fails,
 				// the error dialog is shown and no upgrade thread is started.
-				if (!ExecuteWithCheckAndResult(validateFirmwareFileObs, LocalizationResources.GetMessage(StringDecoder.GetString(1701353258))))
+				if (!ExecuteWithCheckAndResult(IsValidTypeKey, LocalizationResources.GetMessage(StringDecoder.GetString(1701353258))))
 				{
 					Logger.LogWarning(StringDecoder.GetString(1701353220));
 					return;
 				}
 
 				// プログレスダイアログインスタンス生成
-				var processingDialog = new ProgressDialogModel
+				var progressModel = new ProgressDialogModel
 				{
 					IsShowProgressBar = true,
 					TotalCount = GetFirmwareUpgradeTargetList().Count,
@@ -152,18 +141,17 @@ namespace Converters
 					ProcessingMessage = LocalizationResources.GetMessage(StringDecoder.GetString(1701353312))
 				};
 
-				var self = this;
-				self.ixDataSendMultiDialog = new ProgressDialog(processingDialog)
+				ixDataSendMultiDialog = new ProgressDialog(progressModel)
 				{
 					// 親のDialogを指定
 					Owner = GetWindow(this)
 				};
 				// ダイアログ上でキャンセルボタンをクリックされた際にキャンセルクリック記録
-				self.ixDataSendMultiDialog.SetCancelCallback(x => x.GetOperationState().IsCancelClicked = true);
+				ixDataSendMultiDialog.SetCancelCallback(x => x.GetOperationState().IsCancelClicked = true);
 
 				// Loaders from an earlier run are discarded so that Add for the same TypeKey does
 				// not throw on a repeat upgrade.
-				GetDicUpgradeObj().Clear();
+				GetFirmwareLoaders().Clear();
 
 				// アップグレード通信処理を別スレッドで実行
 				monitoringThread = new Thread(FirmwareUpgradeProcess)
@@ -248,7 +236,7 @@ namespace Converters
 		/// <summary>
 		/// ファイルパスを開くボタンクリック処理
 		/// </summary>
-		private void BackToMainFromHyperlink_Click(object sender, System.Windows.RoutedEventArgs e)
+		private void OpenFileButton_Click(object sender, System.Windows.RoutedEventArgs e)
 		{
 			Logger.LogDebug(StringDecoder.GetString(1701355623));
 
@@ -256,7 +244,7 @@ namespace Converters
 			{
 				// The handler is detached so repeated clicks cannot open the path several times.
 				// The finally block attaches it again.
-				OpenFileButton.Click -= BackToMainFromHyperlink_Click;
+				OpenFileButton.Click -= OpenFileButton_Click;
 
 				System.Diagnostics.Process.Start(FilePathText.Text);
 			}
@@ -275,7 +263,7 @@ namespace Converters
 			}
 			finally
 			{
-				OpenFileButton.Click += BackToMainFromHyperlink_Click;
+				OpenFileButton.Click += OpenFileButton_Click;
 
 				Logger.LogDebug(StringDecoder.GetString(1701356213));
 			}
@@ -290,8 +278,7 @@ namespace Converters
 
 			try
 			{
-				Func<StationType, bool> firmwareUpgradeObjCreateFunc = ExecuteFirmwareUpgrade;
-				var bFirmwareUpgradeObjCreateResult = ExecuteWithResult(firmwareUpgradeObjCreateFunc);
+				var succeeded = ExecuteWithResult(ExecuteFirmwareUpgrade);
 
 				// A cancel overrides the loop result, so a partially processed list never counts
 				// as success.
@@ -303,7 +290,7 @@ namespace Converters
 				else
 				{
 					Logger.LogInfo(StringDecoder.GetString(1701353428));
-					SetUpgrading(bFirmwareUpgradeObjCreateResult);
+					SetUpgrading(succeeded);
 				}
 			}
 			catch (ThreadAbortException e)
@@ -344,35 +331,35 @@ namespace Converters
 		/// <summary>
 		/// アップグレード処理を行うためのオブジェクトを生成する
 		/// </summary>
-		private bool CreateFirmwareUpgradeObj(StationType stationType)
+		private bool CreateFirmwareLoader(StationType stationType)
 		{
 			Logger.LogDebug(StringDecoder.GetString(1701355623));
 
 			try
 			{
 				// ファームウェアアップグレード処理クラス
-				var firmwareUpgradeObj = new FirmwareLoader(stationType);
+				var loader = new FirmwareLoader(stationType);
 
 				var displayMessage = string.Empty;
 				// Any failing step in load, verify or match returns false, and the loader is not
 				// recorded for that type.
-				if (!firmwareUpgradeObj.LoadFirmware(out displayMessage))
+				if (!loader.LoadFirmware(out displayMessage))
 				{
 					Logger.LogWarning(StringDecoder.GetString(1701353016));
 					return false;
 				}
 
-				if (!firmwareUpgradeObj.VerifySignature())
+				if (!loader.VerifySignature())
 				{
 					Logger.LogWarning(StringDecoder.GetString(1701358791));
 					return false;
 				}
 
-				firmwareUpgradeObj.MatchStation(_parentwin);
+				loader.MatchStation(_stationList);
 
 				// Add throws on a duplicate TypeKey. Two targets sharing a key therefore end the
 				// run with an exception.
-				GetDicUpgradeObj().Add(stationType.TypeKey, firmwareUpgradeObj);
+				GetFirmwareLoaders().Add(stationType.TypeKey, loader);
 			}
 			catch (ConfigException expectedEx)
 			{
@@ -439,7 +426,7 @@ namespace Converters
 		{
 			Logger.LogDebug(StringDecoder.GetString(1701355623));
 
-			var bResult = false;
+			var hasFailed = false;
 
 			try
 			{
@@ -460,14 +447,14 @@ namespace Converters
 						}
 					}
 
-					var bSucceeded = func(GetFirmwareUpgradeTargetList()[i]);
-					if (!bSucceeded)
+					var itemSucceeded = func(GetFirmwareUpgradeTargetList()[i]);
+					if (!itemSucceeded)
 					{
 						Logger.LogWarning(StringDecoder.GetString(1701352982));
 						// The flag records that any item failed, and the loop still continues to
 						// later items. The method returns its negation, so true means all items
 						// succeeded.
-						bResult = true;
+						hasFailed = true;
 					}
 
 					// 処理終了後に選択中の機器のステータス欄の表示を変更する
@@ -499,7 +486,7 @@ namespace Converters
 				Logger.LogDebug(StringDecoder.GetString(1701356213));
 			}
 
-			return !bResult;
+			return !hasFailed;
 		}
 
 		/// <summary>
@@ -556,7 +543,7 @@ namespace Converters
 		private bool ExecuteFirmwareUpgrade(StationType stationType)
 		{
 			Logger.LogDebug(StringDecoder.GetString(1701351697));
-			return CreateFirmwareUpgradeObj(stationType);
+			return CreateFirmwareLoader(stationType);
 		}
 
 		private void OpenOutOfMemoryExMessageDialog()
