@@ -44,29 +44,29 @@ public sealed class LocalizedStrings
         }
     }
 
-    public static string LocalizedTextOne()
+    public static string OkButtonText()
     {
         // Returns null if the resource key is absent for both the chosen culture and the neutral
         // resources.
         return GetResourceManager().GetString(StringDecoder.GetString(1701361306), resourceCulture);
     }
 
-    public static string LocalizedTextTwo()
+    public static string AlreadyRunningMessage()
     {
         return GetResourceManager().GetString(StringDecoder.GetString(1701361289), resourceCulture);
     }
 
-    public static string LocalizedTextThree()
+    public static string ConfigErrorMessage()
     {
         return GetResourceManager().GetString(StringDecoder.GetString(1701361388), resourceCulture);
     }
 
-    public static string LocalizedTextFour()
+    public static string SettingFileMissingMessage()
     {
         return GetResourceManager().GetString(StringDecoder.GetString(1701361361), resourceCulture);
     }
 
-    public static string LocalizedTextFive()
+    public static string UnexpectedErrorMessage()
     {
         return GetResourceManager().GetString(StringDecoder.GetString(1701359921), resourceCulture);
     }

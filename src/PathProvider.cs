@@ -42,8 +42,7 @@ public sealed class PathProvider
         {
             // Built under the local application data folder of the current user; AppDataDirectory,
             // LogDirectory, BackupDirectory and TempDirectory all derive from this root.
-            string tempString = Environment.ExpandEnvironmentVariables(@"%USERPROFILE%" + Path.DirectorySeparatorChar + @"AppData\Local") + Path.DirectorySeparatorChar + @"Valbeto_ix_tool" + Path.DirectorySeparatorChar + @"FirmUpdateTool";
-            strDataRootDirectory = tempString;
+            strDataRootDirectory = Environment.ExpandEnvironmentVariables(@"%USERPROFILE%" + Path.DirectorySeparatorChar + @"AppData\Local") + Path.DirectorySeparatorChar + @"Valbeto_ix_tool" + Path.DirectorySeparatorChar + @"FirmUpdateTool";
         }
         return strDataRootDirectory;
     }
@@ -102,7 +101,7 @@ public sealed class PathProvider
     }
 
     // フォルダを作成する
-    public static void CreateDirectory(string folder, FileAttributes fileattribte)
+    public static void CreateDirectory(string folder, FileAttributes fileAttributes)
     {
         try
         {
@@ -113,7 +112,7 @@ public sealed class PathProvider
                 Directory.CreateDirectory(folder);
                 //フォルダの属性を変更する
                 DirectoryInfo di = new DirectoryInfo(folder);
-                di.Attributes = fileattribte;
+                di.Attributes = fileAttributes;
             }
         }
         catch (Exception ex)
@@ -142,15 +141,15 @@ public sealed class PathProvider
                 destinationPath += Path.DirectorySeparatorChar;
 
             //フォルダ以下のファイルをコピー
-            foreach (string files in Directory.GetFiles(sourcePath))
+            foreach (string file in Directory.GetFiles(sourcePath))
             {
-                string copyTargetFile = destinationPath + Path.GetFileName(files);
+                string copyTargetFile = destinationPath + Path.GetFileName(file);
 
                 // Existing files are kept, so a second copy into the same folder only adds new
                 // names.
                 if (!File.Exists(copyTargetFile))
                 {
-                    File.Copy(files, copyTargetFile);
+                    File.Copy(file, copyTargetFile);
                 }
             }
         }

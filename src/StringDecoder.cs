@@ -6,10 +6,9 @@ internal static partial class StringDecoder
     internal static string GetString(int id)
     {
         string value;
-        System.Collections.Generic.Dictionary<int, string> syncRoot = cache;
         // The cache dictionary itself is the lock object, so every lookup for any id is
         // serialized.
-        System.Threading.Monitor.Enter((object)syncRoot);
+        System.Threading.Monitor.Enter(cache);
         try
         {
             if (cache.TryGetValue(id, out value))
@@ -20,7 +19,7 @@ internal static partial class StringDecoder
         }
         finally
         {
-            System.Threading.Monitor.Exit((object)syncRoot);
+            System.Threading.Monitor.Exit(cache);
         }
     }
 }

@@ -30,11 +30,11 @@ namespace Converters
 
         public static FontFamily DisplayFont { get; set; }
 
-        private static readonly LocalizationResources _currentLanguage = new LocalizationResources();
+        private static readonly LocalizationResources _currentResource = new LocalizationResources();
 
         public static LocalizationResources CurrentResource
         {
-            get { return _currentLanguage; }
+            get { return _currentResource; }
         }
 
 
@@ -48,7 +48,7 @@ namespace Converters
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        protected void OnPropertyChanged(string propertyName)
+        private void OnPropertyChanged(string propertyName)
         {
             if (this.PropertyChanged != null)
             {
@@ -57,19 +57,19 @@ namespace Converters
         }
 
 
-        public void SetCulture(string localCulureInfo)
+        public void SetCulture(string cultureName)
         {
             try
             {
                 // An empty or unknown culture name makes GetCultureInfo throw, which is wrapped in
                 // a ConfigException below; DisplayFont then keeps its previous value.
-                LocalizedStrings.SetCulture(System.Globalization.CultureInfo.GetCultureInfo(localCulureInfo));
+                LocalizedStrings.SetCulture(System.Globalization.CultureInfo.GetCultureInfo(cultureName));
 
                 OnPropertyChanged("Chuni");
 
                 // Only zh-Hans, in any letter case, gets the bundled font; every other culture
                 // uses the same Latin font.
-                if (!string.IsNullOrEmpty(localCulureInfo) && "zh-Hans".Equals(localCulureInfo, StringComparison.OrdinalIgnoreCase))
+                if (!string.IsNullOrEmpty(cultureName) && "zh-Hans".Equals(cultureName, StringComparison.OrdinalIgnoreCase))
                 {
                     DisplayFont = new FontFamily("Chuni.ttf");
                 }
@@ -80,7 +80,7 @@ namespace Converters
             }
             catch (Exception ex)
             {
-                throw new ConfigException("Faield to set local culture for " + localCulureInfo, ex);
+                throw new ConfigException("Failed to set local culture for " + cultureName, ex);
             }
         }
 
@@ -232,7 +232,7 @@ namespace Converters
         /// <returns></returns>
         public static string GetFallbackText()
         {
-            return LocalizedStrings.LocalizedTextFive();
+            return LocalizedStrings.UnexpectedErrorMessage();
         }
     }
 }

@@ -39,7 +39,7 @@ namespace Converters
             contentHost.Content = stationList;
 
             languageComboBox.ItemsSource = NetworkAdapterContext.GetConfig().SupportLanguages;
-            languageComboBox.SelectedItem = NetworkAdapterContext.GetConfig().SupportLanguages.FirstOrDefault(x => x.IsDisplaylanguage);
+            languageComboBox.SelectedItem = NetworkAdapterContext.GetConfig().SupportLanguages.FirstOrDefault(x => x.IsDisplayLanguage);
 
             Loaded += OnLoaded;
             stationListButton.Click += (s, e) => contentHost.Content = stationList;

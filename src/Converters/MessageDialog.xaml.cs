@@ -89,7 +89,7 @@ namespace Converters
 
             // The primary button caption is set here, but OnLoaded may overwrite it from display
             // text when localization is enabled.
-            primaryButton.Content = LocalizedStrings.LocalizedTextOne();
+            primaryButton.Content = LocalizedStrings.OkButtonText();
 
             Logger.LogDebug("return");
         }

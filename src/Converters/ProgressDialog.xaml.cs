@@ -50,7 +50,7 @@ namespace Converters
             this.cancelCallback = value;
         }
 
-        protected void OnWindowMouseDown(object sender, MouseButtonEventArgs e)
+        private void OnWindowMouseDown(object sender, MouseButtonEventArgs e)
         {
             Logger.LogDebug(StringDecoder.GetString(1701355623));
             try

@@ -19,7 +19,7 @@ namespace Converters
 	/// </summary>
 	public sealed partial class UpgradeApplication : Application
 	{
-		private static Mutex _ATMutex;
+		private static Mutex _singleStartMutex;
 
 		// 設定ファイル（起動時に Config フォルダからコピーされる）
 		private static readonly string SettingFilePath = Path.Combine(PathProvider.AppDataDirectory(), "AppSetting.xml");
@@ -70,11 +70,11 @@ namespace Converters
 				var createdNew = false;
 
 				// Mutex インスタンスの作成
-				_ATMutex = new Mutex(false, StringDecoder.GetString(1701356584));
+				_singleStartMutex = new Mutex(false, StringDecoder.GetString(1701356584));
 				try
 				{
 					// 待たずに自分の所有権を要求
-					createdNew = _ATMutex.WaitOne(0, false);
+					createdNew = _singleStartMutex.WaitOne(0, false);
 				}
 				catch (AbandonedMutexException)
 				{
@@ -87,7 +87,7 @@ namespace Converters
 				if (!createdNew)
 				{
 					Logger.LogWarning(StringDecoder.GetString(1701356547));
-					var message = LocalizedStrings.LocalizedTextTwo();
+					var message = LocalizedStrings.AlreadyRunningMessage();
 					var errorDialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, message, false);
 
 					errorDialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
@@ -95,8 +95,8 @@ namespace Converters
 
 					// The mutex is closed here without ReleaseMutex because this process never
 					// acquired it.
-					_ATMutex.Close();
-					_ATMutex = null;
+					_singleStartMutex.Close();
+					_singleStartMutex = null;
 					return;
 				}
 
@@ -131,13 +131,13 @@ namespace Converters
 					Logger.LogException(ex);
 				}
 
-				if (_ATMutex != null)
+				if (_singleStartMutex != null)
 				{
 					// ReleaseMutex is needed here because this thread acquired the mutex in
 					// WaitOne. Close alone would leave it abandoned for the next start.
-					_ATMutex.ReleaseMutex();
-					_ATMutex.Close();
-					_ATMutex = null;
+					_singleStartMutex.ReleaseMutex();
+					_singleStartMutex.Close();
+					_singleStartMutex = null;
 				}
 
 				Logger.LogInfo(StringDecoder.GetString(1701356621));
@@ -155,17 +155,17 @@ namespace Converters
 				PathProvider.CopyDirectoryContents(PathProvider.ConfigDirectory(), PathProvider.AppDataDirectory(), true, false);
 
 				// 一時フォルダ内に残っているファイルを削除する
-				var debugFolderPath = Path.GetTempPath() + StringDecoder.GetString(1701356714);
-				if (System.IO.File.Exists(debugFolderPath))
+				var leftoverTempFilePath = Path.GetTempPath() + StringDecoder.GetString(1701356714);
+				if (System.IO.File.Exists(leftoverTempFilePath))
 				{
-					System.IO.File.Delete(debugFolderPath);
+					System.IO.File.Delete(leftoverTempFilePath);
 				}
 
 				// 設定ファイルの存在チェック
 				if (!System.IO.File.Exists(SettingFilePath))
 				{
 					Logger.LogWarning(StringDecoder.GetString(1701356687) + SettingFilePath);
-					var errorMessage = LocalizedStrings.LocalizedTextFour();
+					var errorMessage = LocalizedStrings.SettingFileMissingMessage();
 					var errorDialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, errorMessage, false);
 
 					errorDialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
@@ -182,47 +182,47 @@ namespace Converters
 				SettingsSaver.SaveSettings();
 
 				// 対応言語リストと表示言語のチェック
-				if ((NetworkAdapterContext.GetConfig().SupportLanguages == null) || !CollectionValidator.HasItems(NetworkAdapterContext.GetConfig().SupportLanguages) || (NetworkAdapterContext.GetConfig().SupportLanguages.Count(x => x.IsDisplaylanguage) > 1))
+				if ((NetworkAdapterContext.GetConfig().SupportLanguages == null) || !CollectionValidator.HasItems(NetworkAdapterContext.GetConfig().SupportLanguages) || (NetworkAdapterContext.GetConfig().SupportLanguages.Count(x => x.IsDisplayLanguage) > 1))
 				{
 					// ここに来るときはおそらく設定ファイル内で不正データがあるかと
 					throw new ConfigException(StringDecoder.GetString(1701356752));
 				}
 
 				// 言語リスト課表示言語情報登録
-				var displayMessage = new Dictionary<string, ResourceDocument>();
-				var message = new Dictionary<string, ResourceDocument>();
+				var displayMembers = new Dictionary<string, ResourceDocument>();
+				var messages = new Dictionary<string, ResourceDocument>();
 
 				Language displayLanguage = null;
 
-				foreach (var enableLanguage in NetworkAdapterContext.GetConfig().SupportLanguages)
+				foreach (var supportLanguage in NetworkAdapterContext.GetConfig().SupportLanguages)
 				{
 					// カルチャ名チェック
 					try
 					{
 						// A culture name that CreateSpecificCulture rejects becomes a
 						// ConfigException, which is reported with the configuration message.
-						System.Globalization.CultureInfo.CreateSpecificCulture(enableLanguage.CultureName);
+						System.Globalization.CultureInfo.CreateSpecificCulture(supportLanguage.CultureName);
 					}
 					catch (Exception ex)
 					{
-						throw new ConfigException(StringDecoder.GetString(1701357429) + enableLanguage.CultureName, ex);
+						throw new ConfigException(StringDecoder.GetString(1701357429) + supportLanguage.CultureName, ex);
 					}
 
 					// リソースファイル（言語ファイル） 取り込み
-					displayMessage.Add(enableLanguage.CultureName, XmlFileSerializer.ReadXml<ResourceDocument>(string.Format(Path.Combine(PathProvider.AppDataDirectory(), "DisplayMember_{0}.xml"), enableLanguage.CultureName)));
-					message.Add(enableLanguage.CultureName, XmlFileSerializer.ReadXml<ResourceDocument>(string.Format(Path.Combine(PathProvider.AppDataDirectory(), "Message_{0}.xml"), enableLanguage.CultureName)));
+					displayMembers.Add(supportLanguage.CultureName, XmlFileSerializer.ReadXml<ResourceDocument>(string.Format(Path.Combine(PathProvider.AppDataDirectory(), "DisplayMember_{0}.xml"), supportLanguage.CultureName)));
+					messages.Add(supportLanguage.CultureName, XmlFileSerializer.ReadXml<ResourceDocument>(string.Format(Path.Combine(PathProvider.AppDataDirectory(), "Message_{0}.xml"), supportLanguage.CultureName)));
 
 					// 表示言語チェック
-					if (enableLanguage.IsDisplaylanguage && (displayLanguage == null))
+					if (supportLanguage.IsDisplayLanguage && (displayLanguage == null))
 					{
-						displayLanguage = enableLanguage;
+						displayLanguage = supportLanguage;
 						Logger.LogInfo(StringDecoder.GetString(1701357390) + displayLanguage.CultureName);
 					}
 				}
 
 				// 言語リスト課表示言語情報登録
-				LocalizationResources.DisplayMembers = displayMessage;
-				LocalizationResources.Messages = message;
+				LocalizationResources.DisplayMembers = displayMembers;
+				LocalizationResources.Messages = messages;
 
 				// 表示言語設定情報が存在する場合は読み込み
 				if (displayLanguage != null)
@@ -239,8 +239,8 @@ namespace Converters
 				if ((NetworkAdapterContext.NetworkAdapters == null) || !(NetworkAdapterContext.NetworkAdapters.Any()))
 				{
 					Logger.LogWarning(StringDecoder.GetString(1701357562));
-					var message2 = LocalizationResources.GetMessage(StringDecoder.GetString(1701357526));
-					var dialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, message2, true);
+					var noAdapterMessage = LocalizationResources.GetMessage(StringDecoder.GetString(1701357526));
+					var dialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, noAdapterMessage, true);
 
 					dialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 					//ダイアログを表示する
@@ -250,7 +250,7 @@ namespace Converters
 			catch (ConfigException expectedEx)
 			{
 				Logger.LogException(expectedEx);
-				var errorMessage = LocalizedStrings.LocalizedTextThree();
+				var errorMessage = LocalizedStrings.ConfigErrorMessage();
 				var dialog = new MessageDialog(MessageDialog.MessageDialogKind.Error, errorMessage, false);
 
 				dialog.WindowStartupLocation = WindowStartupLocation.CenterScreen;

@@ -12,7 +12,7 @@ public class StartTests
     {
         var config = TestData.LoadConfig();
 
-        Assert.Single(config.SupportLanguages, x => x.IsDisplaylanguage);
+        Assert.Single(config.SupportLanguages, x => x.IsDisplayLanguage);
         Assert.Contains(config.StationTypes, x => x.TypeKey == StationType.STATION_TYPE_IXW_MA);
         Assert.True(config.ListMaxDisplayRow > 0 && config.UdpPortNumber > 0 && config.TcpPortNumber > 0);
         foreach (var language in config.SupportLanguages)
@@ -36,7 +36,7 @@ public class StartTests
         var read = XmlFileSerializer.ReadXml<AppSettings>(path);
 
         Assert.Equal("eth1", read.TargetNetworkAdapter);
-        Assert.Equal("en-US", read.SupportLanguages.Single(x => x.IsDisplaylanguage).CultureName);
+        Assert.Equal("en-US", read.SupportLanguages.Single(x => x.IsDisplayLanguage).CultureName);
         Assert.Equal(config.StationTypes.Count, read.StationTypes.Count);
     }
 

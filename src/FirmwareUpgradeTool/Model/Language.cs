@@ -34,7 +34,7 @@ namespace FirmwareUpgradeTool.Model
         /// リソースの表示判定
         /// </summary>
         [XmlAttribute("isDisplaylanguage")]
-        public Boolean IsDisplaylanguage { get; set; }
+        public Boolean IsDisplayLanguage { get; set; }
         #endregion
 
     }
