@@ -50,7 +50,7 @@ namespace Converters
 
             this.stopButton.Click += new RoutedEventHandler(OnStopClick);
 
-            this.stationTypeComboBox.SelectionChanged += new SelectionChangedEventHandler(OnStationTypeChanged);
+            this.stationTypeComboBox.SelectionChanged += new SelectionChangedEventHandler(OnNetworkAdapterChanged);
 
             Logger.LogDebug("return");
         }
@@ -350,7 +350,7 @@ namespace Converters
             }
         }
 
-        private void OnStationTypeChanged(object sender, SelectionChangedEventArgs e)
+        private void OnNetworkAdapterChanged(object sender, SelectionChangedEventArgs e)
         {
             Logger.LogDebug(StringDecoder.GetString(1701355623));
 
