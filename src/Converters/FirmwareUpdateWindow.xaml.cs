@@ -324,12 +324,7 @@ namespace Converters
             {
                 Logger.LogDebug(StringDecoder.GetString(1701349783));
                 isFailed = true;
-                lock (lockObjStatus)
-                {
-                    this.parallelStatusList.Add(ipAddress, false);
-                    this.control.ApplyStatus(StationViewModel.StatusType.Abort, dispIndex, StringDecoder.GetString(1701361273), true);
-                    this.processingDialog.GetOperationState().ProcessedCount += 1;
-                }
+                RecordResult(ipAddress, false, StationViewModel.StatusType.Abort, dispIndex, StringDecoder.GetString(1701361273));
                 Thread.Sleep(1);
 
                 isCancel = true;
@@ -451,9 +446,7 @@ namespace Converters
                 {
                     if (!this.parallelStatusList.ContainsKey(entry.GetInfo().IpAddress))
                     {
-                        this.parallelStatusList.Add(entry.GetInfo().IpAddress, false);
-                        this.control.ApplyStatus(StationViewModel.StatusType.Failed, entry.Index, StringDecoder.GetString(1701361273), true);
-                        this.processingDialog.GetOperationState().ProcessedCount += 1;
+                        RecordResult(entry.GetInfo().IpAddress, false, StationViewModel.StatusType.Failed, entry.Index, StringDecoder.GetString(1701361273));
                     }
                 }
             }
@@ -530,12 +523,7 @@ namespace Converters
             {
                 Logger.LogDebug(StringDecoder.GetString(1701349887) + station.Number + StringDecoder.GetString(1701356287) + entry.Index);
                 // A station that needs no update counts as a success.
-                lock (lockObjStatus)
-                {
-                    this.parallelStatusList.Add(station.IpAddress, true);
-                    this.control.ApplyStatus(StationViewModel.StatusType.NoNeedToUpdate, entry.Index, station.FirmwareVersion, true);
-                    this.processingDialog.GetOperationState().ProcessedCount += 1;
-                }
+                RecordResult(station.IpAddress, true, StationViewModel.StatusType.NoNeedToUpdate, entry.Index, station.FirmwareVersion);
                 return false;
             }
 
@@ -558,12 +546,7 @@ namespace Converters
             {
                 Logger.LogDebug(StringDecoder.GetString(1701349475) + station.Number + StringDecoder.GetString(1701349401) + station.FirmwareVersion + StringDecoder.GetString(1701356287) + entry.Index);
                 isFailed = true;
-                lock (lockObjStatus)
-                {
-                    this.parallelStatusList.Add(station.IpAddress, false);
-                    this.control.ApplyStatus(StationViewModel.StatusType.Failed, entry.Index, StringDecoder.GetString(1701361273), true);
-                    this.processingDialog.GetOperationState().ProcessedCount += 1;
-                }
+                RecordResult(station.IpAddress, false, StationViewModel.StatusType.Failed, entry.Index, StringDecoder.GetString(1701361273));
                 return false;
             }
 
@@ -694,6 +677,20 @@ namespace Converters
         #endregion
 
         #region Private method
+
+        /// <summary>
+        /// Records a station's one result, shows its status and counts it as processed, all under
+        /// lockObjStatus. Add throws if the station's address already has a result.
+        /// </summary>
+        private void RecordResult(string ipAddress, bool result, StationViewModel.StatusType status, int index, string version)
+        {
+            lock (lockObjStatus)
+            {
+                this.parallelStatusList.Add(ipAddress, result);
+                this.control.ApplyStatus(status, index, version, true);
+                this.processingDialog.GetOperationState().ProcessedCount += 1;
+            }
+        }
 
         /// <summary>
         /// Get file name during firmware update
